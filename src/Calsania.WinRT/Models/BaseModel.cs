@@ -1,0 +1,28 @@
+using System.ComponentModel;
+
+namespace Calsania.WinRT.Models
+{
+    public class BaseModel : INotifyPropertyChanged
+    {
+        protected void NotifyPropertyChanged(string propertyName)
+        {
+            if (PropertyChanged != null)
+            {
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        private bool _isLoading;
+        public bool IsLoading
+        {
+            get { return _isLoading; }
+            set
+            {
+                _isLoading = value;
+                NotifyPropertyChanged("IsLoading");
+            }
+        }
+    }
+}

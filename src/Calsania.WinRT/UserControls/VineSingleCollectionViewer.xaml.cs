@@ -1,0 +1,65 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Calsania.WinRT.API.Models;
+using Calsania.WinRT.Helpers;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Controls.Primitives;
+
+namespace Calsania.WinRT.UserControls
+{
+    public partial class VineSingleCollectionViewer : VineCollectionViewer
+    {
+        public VineSingleCollectionViewer()
+        {
+            this.InitializeComponent();
+        }
+
+        public void ShowError(string msg)
+        {
+            var errorView = this.GetVisualDescendents().FirstOrDefault(p => p.Name == "errorView");
+            var txt = errorView.FindVisualChild("errorMsg") as TextBlock;
+            errorView.Visibility = Visibility.Visible;
+            txt.Text = msg;
+        }
+
+        #region ListPadding dependency property
+
+        public static readonly DependencyProperty ListPaddingProperty =
+            DependencyProperty.Register("ListPadding", typeof(Thickness),
+                typeof(FlyoutWindow), new PropertyMetadata(new Thickness(0), listPaddingCallback));
+
+        public Thickness ListPadding
+        {
+            get { return (Thickness)GetValue(ListPaddingProperty); }
+            set { SetValue(ListPaddingProperty, value); }
+        }
+
+        static void listPaddingCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var vsw = d as VineSingleCollectionViewer;
+            var vineTimelineList = vsw.TheListView;
+            vsw.ListViewPadding = (Thickness)e.NewValue;
+
+            vineTimelineList.Loaded += (sender1, e1) =>
+            {
+                // find scrollbar and ajust for padding
+                var sv = vineTimelineList.GetVisualDescendents<ScrollViewer>(true).First();
+
+                var scrollbar = sv.GetVisualDescendents<ScrollBar>(true)
+                    .First(p => p.Orientation == Orientation.Vertical);
+
+                scrollbar.Margin = (Thickness)e.NewValue;
+            };
+        }
+
+        #endregion
+
+        private void VineViewer_VineDeleted(object sender, EventArgs e)
+        {
+            var col = ItemsSource as ObservableCollection<VineRecord>;
+            col.Remove(sender as VineRecord);
+        }
+    }
+}

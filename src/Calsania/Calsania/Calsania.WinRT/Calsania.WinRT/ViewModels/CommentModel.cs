@@ -1,0 +1,85 @@
+using Calsania.WinRT.API;
+using Calsania.WinRT.API.Models;
+using Calsania.WinRT.Models;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Windows.UI.Xaml.Data;
+
+namespace Calsania.WinRT.ViewModels
+{
+    public class CommentModel: BaseModel
+    {
+        public CommentModel(long postId)
+        {
+            currentComments = new Comments { nextPage = -1, anchor = -1 };
+            this.postId = postId;
+            LoadVM();
+        }
+
+        public long postId { get; set; }
+
+        public Comments currentComments { get; set; }
+
+        public IncrementalObservableCollection<RichComment> RichComments { get; set; }
+
+        public async Task LoadVM()
+        {
+            if (RichComments != null)
+            {
+                Comments tempComments = await App.vineClient.GetComments(this.postId, -1, -1);
+                this.currentComments = tempComments;
+
+                RichComments.Clear();
+                List<RichComment> TempRichComments = ToRichComments(this.currentComments.records);
+                for (int i = 0; i < TempRichComments.Count; i++)
+                {
+                    RichComments.Add(TempRichComments[i]);
+                }
+            }
+            else
+            {
+                this.RichComments = new IncrementalObservableCollection<RichComment>(
+                hasMoreItemsImpl: () => this.currentComments.nextPage != null,
+                loadMoreItemsImpl: (count) =>
+                {
+                    Func<Task<LoadMoreItemsResult>> loadMore = async () =>
+                    {
+                        IsLoading = true;
+
+                        Comments tempComments =
+                            await App.vineClient.GetComments(this.postId, (int)this.currentComments.nextPage, this.currentComments.anchor);
+
+                        this.currentComments = tempComments;
+
+                        List<RichComment> TempRichComments = ToRichComments(this.currentComments.records);
+                        for (int i = 0; i < TempRichComments.Count; i++)
+                        {
+                            RichComments.Add(TempRichComments[i]);
+                        }
+
+                        IsLoading = false;
+
+                        return new LoadMoreItemsResult
+                        {
+                            Count = (uint)TempRichComments.Count
+                        };
+                    };
+                    return loadMore().AsAsyncOperation<LoadMoreItemsResult>();
+                });
+            }
+            
+        }
+
+        private List<RichComment> ToRichComments(List<Record3> comments)
+        {
+            List<RichComment> TempRichComments = new List<RichComment>();
+            for (int i = 0; i < comments.Count; i++)
+            {
+                TempRichComments.Add(comments[i]);
+            }
+
+            return TempRichComments;
+        }
+    }
+}

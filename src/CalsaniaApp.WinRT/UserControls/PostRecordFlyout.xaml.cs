@@ -1,0 +1,242 @@
+using Calsania.WinRT.Helpers;
+using GoogleAnalytics;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Windows.Graphics.Display;
+using Windows.Media;
+using Windows.Media.Capture;
+using Windows.Media.MediaProperties;
+using Windows.Storage;
+using Windows.Storage.FileProperties;
+using Windows.Storage.Pickers;
+using Windows.Storage.Streams;
+using Windows.System.Display;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Input;
+
+namespace Calsania.WinRT.UserControls
+{
+    public sealed partial class PostRecordFlyout : FlyoutWindow
+    {
+        const double limit = 6;
+        public PostRecordFlyout()
+        {
+            this.InitializeComponent();
+            EasyTracker.GetTracker().SendView("record-page");
+            lastPressed = DateTime.Now;
+        }
+
+        private MediaCapture vidCapture;
+        private StorageFile videoStream;
+        private IRandomAccessStream thumbnailStream;
+        private Windows.UI.Xaml.DispatcherTimer timer;
+        private bool stopped = true;
+        private List<StorageFile> videoClips = new List<StorageFile>();
+        private bool hasCam = true;
+        async private void FlyoutWindow_Loaded(object sender, RoutedEventArgs e)
+        {
+            var videocap = await Windows.Devices.Enumeration.DeviceInformation.FindAllAsync(Windows.Devices.Enumeration.DeviceClass.VideoCapture);
+            if (videocap.Count >= 1)
+            {
+                Windows.Graphics.Display.DisplayInformation.AutoRotationPreferences =
+DisplayOrientations.Portrait;
+                vidCapture = new MediaCapture();
+                await vidCapture.InitializeAsync();
+                previewCapture.Source = vidCapture;
+                await vidCapture.StartPreviewAsync();
+                this.Unloaded += StopCapture;
+            }
+            else
+            {
+                hasCam = false;
+                recordPanel.Visibility = Visibility.Collapsed;
+                MessageBox.Show("No camera detected.  Please use the upload button to select a video.");
+            }
+        }
+
+        async private void StopCapture(object sender1, RoutedEventArgs e1)
+        {
+            if (!stopped)
+            {
+                await vidCapture.StopRecordAsync();
+            }
+            await vidCapture.StopPreviewAsync();
+        }
+        
+        async private void Grid_PointerPressed(object sender, PointerRoutedEventArgs e)
+        {
+            if (seconds < limit && hasCam)
+            {
+                while (!stopped)
+                {
+                    await Task.Delay(100);
+                }
+                TimeSpan span = DateTime.Now - lastPressed;
+                if (span.TotalSeconds > 0.3)
+                {
+                    lastPressed = DateTime.Now;
+                    stopped = false;
+                    timer = new Windows.UI.Xaml.DispatcherTimer();
+                    timer.Tick += timer_Tick;
+                    timer.Interval = TimeSpan.FromSeconds(0.1);
+                    videoStream = await Windows.Storage.ApplicationData.Current.TemporaryFolder.CreateFileAsync(Guid.NewGuid().ToString()+".mp4");
+
+                    if (thumbnailStream == null)
+                    {
+                        thumbnailStream = new InMemoryRandomAccessStream();
+                        ImageEncodingProperties imageProperties = ImageEncodingProperties.CreateJpeg();
+                        imageProperties.Height = 480;
+                        imageProperties.Width = 480;
+                        await vidCapture.CapturePhotoToStreamAsync(imageProperties, thumbnailStream);
+                    }
+
+                    MediaEncodingProfile profile = MediaEncodingProfile.CreateMp4(VideoEncodingQuality.Vga);
+                    profile.Video.Width = 480;
+                    profile.Video.Height = 480;
+                    profile.Video.Bitrate = 800000;
+                    await vidCapture.StartRecordToStorageFileAsync(profile, videoStream);
+                    timer.Start();
+                    lastStarted = DateTime.Now;
+                }
+            }
+            
+        }
+        DateTime lastPressed = DateTime.Now;
+        DateTime lastStarted = DateTime.Now;
+        double seconds = 0;
+        double secondsPRev = 0;
+        private void timer_Tick(object sender, object e)
+        {
+            seconds = (DateTime.Now - lastStarted).TotalSeconds + secondsPRev;
+            currentClipSeconds = (DateTime.Now - lastStarted).TotalSeconds;
+            if (seconds >= 2)
+            {
+                doneButton.Visibility = Visibility.Visible;
+            }
+            progressBar.Value = (seconds / limit);
+            if (seconds >= limit || (stopOn && currentClipSeconds >= 0.1))
+            {
+                Grid_PointerReleased(null, null);
+            }
+        }
+
+        
+        double currentClipSeconds = 0;
+        bool stopOn = false;
+        async private void Grid_PointerReleased(object sender, PointerRoutedEventArgs e)
+        {
+            if (hasCam)
+            {
+                if (!this.stopped)
+                {
+                    secondsPRev = seconds;
+                    if (currentClipSeconds < 0.1)
+                    {
+                        stopOn = true;
+                    }
+
+                    else
+                    {
+                        stopOn = false;
+                        currentClipSeconds = 0;
+                        timer.Stop();
+                        await vidCapture.StopRecordAsync();
+                        stopped = true;
+                        this.videoClips.Add(videoStream);
+                    }
+                }
+            }
+        }
+
+
+        async private void uploadButton_Click(object sender, RoutedEventArgs e)
+        {
+            FileOpenPicker picker = new FileOpenPicker();
+            picker.FileTypeFilter.Add(".mp4");
+            picker.ViewMode = PickerViewMode.List;
+            picker.SuggestedStartLocation = PickerLocationId.VideosLibrary;
+            picker.SettingsIdentifier = "vidPick";
+            picker.CommitButtonText = "Choose";
+            var uploadFile = await picker.PickSingleFileAsync();
+            StorageFile file = (StorageFile)uploadFile;
+            StorageFile sFile = file;
+            // Ensure a file was selected
+            if (sFile != null)
+            {
+                EasyTracker.GetTracker().SendEvent("Post", "Record", "File", 0);
+                var stream = await sFile.OpenReadAsync();
+                var videoThumbnail = await sFile.GetThumbnailAsync(ThumbnailMode.PicturesView);
+                PostFinishFlyout finisher = new PostFinishFlyout(stream, videoThumbnail);
+                finisher.Show();
+            }
+        }
+
+        async private Task<byte[]> ReadFully(Stream input)
+        {
+            using (var ms = new MemoryStream())
+            {
+                await input.CopyToAsync(ms);
+                return ms.ToArray();
+            }
+        }
+
+        async private void doneButton_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                if (this.videoClips.Count > 1)
+                { 
+                    EasyTracker.GetTracker().SendEvent("Post", "Render", "Quicktell", 0);
+                    var x = Common.BusyIndicator.Start(false, "Rendering clips... (Powered by Quicktell)");
+                    string clips = "";
+                    foreach (var clip in this.videoClips)
+                    {
+                        var clipStream = await clip.OpenStreamForReadAsync();
+                        using (var readStream = clipStream)
+                        {
+                            var clipBytes = await this.ReadFully(readStream);
+                            var base64str = Convert.ToBase64String(clipBytes);
+                            clips = clips + base64str + "|";
+                        }
+                    }
+                    clips = clips.Remove(clips.LastIndexOf("|"));
+                    using (var client = new HttpClient())
+                    {
+                        var response = await client.PostAsync("https://dev.quicktellapp.com/upload/mergemp4",
+                            new StringContent(clips));
+                        var stream = await response.Content.ReadAsStreamAsync();
+                        using (var handStream = stream)
+                        {
+                            var saveFile = await Windows.Storage.ApplicationData.Current.TemporaryFolder.CreateFileAsync(Guid.NewGuid().ToString() + "-render.mp4");
+                            using (var outstream = await saveFile.OpenStreamForWriteAsync())
+                            {
+                                await handStream.CopyToAsync(outstream);
+                            }
+                            x.Close();
+                            var ccc = await saveFile.OpenReadAsync();
+                            var thm = new PostFinishFlyout(ccc, this.thumbnailStream);
+                            thm.Show();
+                        }
+                    }
+                }
+                else
+                {
+                    EasyTracker.GetTracker().SendEvent("Post", "Render", "OneClip", 0);
+                    var ccc = await this.videoClips.First().OpenReadAsync();
+                    var thm = new PostFinishFlyout(ccc, this.thumbnailStream);
+                    thm.Show();
+                }
+            }
+            catch
+            {
+                MessageBox.Show("There was a problem rendering the video.  Please try again later.");
+                Calsania.WinRT.Helpers.HelperEvents.CloseAllFlyouts();
+            }
+        }
+    }
+}

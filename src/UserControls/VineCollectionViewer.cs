@@ -1,0 +1,139 @@
+using Calsania.WinRT.API.Models;
+using Calsania.WinRT.ViewModel;
+using Microsoft.Advertising.WinRT.UI;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Windows.UI.Xaml;
+using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Media;
+using Calsania.WinRT.API;
+using Windows.UI.Xaml.Navigation;
+using Windows.UI.Xaml.Markup;
+using Calsania.WinRT.Helpers;
+using Windows.UI.Core;
+
+namespace Calsania.WinRT.UserControls
+{
+    /// <summary>
+    /// Contains a listview of vine thumbnails and allows selection
+    /// and viewing of that video
+    /// </summary>
+    public class VineCollectionViewer : PullToRefreshListView
+    {
+
+        double prevOffset = 0.0;
+
+        public async void Play(VineRecord vine)
+        {
+
+            await Task.Delay(500);
+            if(vine != null)
+            {
+                var item = ContainerFromItem(vine) as FrameworkElement;
+                if(item != null)
+                {
+                    var video = item.FindVisualChild("vineVideoElement") as MediaElement;
+                    video.AutoPlay = true;
+                    video.Play();
+                }           
+            }     
+        }
+
+        public void vineTimelineList_ItemClick(object sender, ItemClickEventArgs e)
+        {
+            VineRecord r = e.ClickedItem as VineRecord;
+            FrameworkElement ListViewItem = ContainerFromItem(r) as FrameworkElement;
+            MediaElement MediaPlayer = ListViewItem.FindVisualChild("vineVideoElement") as MediaElement;
+
+            if(r.explicitContent)
+            {
+                r.explicitContent = false;
+            }
+
+            if (MediaPlayer.CurrentState != MediaElementState.Playing)
+            {
+                MediaPlayer.Play();
+            }
+            else
+            {
+                MediaPlayer.Pause();
+                MediaPlayer.AutoPlay = false;
+            }
+        }
+
+        /// <summary>
+        /// Handles the scorllviewer inside the listview scrolling
+        /// and changing so can control media playing
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        public void VineCollectionViewer_Loaded(object sender, RoutedEventArgs e)
+        {
+
+            var scrollViewer = TheListView.GetVisualDescendents<ScrollViewer>().FirstOrDefault();
+
+            scrollViewer.ViewChanged += scrollViewer_ViewChanged;
+            
+           
+            /*Pause on link click*/
+            ProtocolNavigationHelper.OnLinkLaunch += (senderE, eE) =>
+            {
+                MediaHelper.PauseAll(this);
+            };
+        }
+
+        public void scrollViewer_ViewChanged(object sender, ScrollViewerViewChangedEventArgs e)
+        {
+
+            var offset = (sender as ScrollViewer).VerticalOffset;
+
+            var downDirection = (offset < prevOffset);
+
+            var vineItems = this.GetVisualDescendents<ListViewItem>().GetVisibleItems(
+                 this, Orientation.Vertical, downDirection).ToList();
+
+            prevOffset = offset;
+
+            if (vineItems != null && vineItems.Count > 0)
+            {
+                var newListViewItem = vineItems[0];
+                if (vineItems.Count > 1 &&
+                    !downDirection)
+                {
+                    newListViewItem = vineItems[1];
+                }
+
+                var newMediaElement = newListViewItem.FindVisualChild("vineVideoElement") as MediaElement;
+                var otherMediaPlayers = this.GetVisualDescendents<MediaElement>(false).Where(p => p != newMediaElement).ToList();
+                foreach (var player in otherMediaPlayers)
+                {
+                    player.Pause();
+                    player.AutoPlay = false;
+                    player.Tag = null;
+                }
+                 
+                //Check settings before continuing
+                if (!App.mainViewModel.IsAutoPlay)
+                {
+                    return;
+                }
+              
+
+                if (((ContentControl)newListViewItem).Content == null)
+                {
+                    return;
+                }
+                //We are already playing, don't need to do anything
+                if (newMediaElement.CurrentState != MediaElementState.Playing &&
+                    newMediaElement.Tag == null    &&
+                    !(((ContentControl)newListViewItem).Content as VineRecord).explicitContent)
+                {
+                    newMediaElement.Play();                             
+                }
+            }
+        }
+
+
+    }
+}
