@@ -15,7 +15,6 @@ using Calsania.WinRT.Helpers;
 using Calsania.WinRT.ViewModels;
 using Calsania.WinRT.Views;
 using GoogleAnalytics;
-using Microsoft.Advertising.WinRT.UI;
 using Application = Windows.UI.Xaml.Application;
 
 namespace Calsania.WinRT

@@ -16,8 +16,8 @@ namespace Calsania.WinRT.API
         public async Task DeletePost(long id)
         {
             await EasyGetPostOrDelete(POST_PATH + id,
-                getClient: false,
-                delete: true);
+                isPost: false,
+                isDelete: true);
         }
         #endregion
     }

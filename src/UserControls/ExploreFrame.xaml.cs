@@ -1,4 +1,3 @@
-using Calsania.WinRT.DataModel;
 using Calsania.WinRT.Helpers;
 using System;
 using System.Net.Http;
@@ -13,7 +12,6 @@ using System.Linq;
 using Windows.Storage;
 using Calsania.WinRT.API.Models;
 using Calsania.WinRT.API;
-using Calsania.WinRT.ViewModel;
 using HtmlAgilityPack;
 using System.IO;
 using Windows.UI.Core;
@@ -28,6 +26,11 @@ namespace Calsania.WinRT.UserControls
         
         VineSearchList peopleTab;
         VineSearchList tagTab;
+
+        public ExploreFrame()
+        {
+            InitializeComponent();
+        }
 
         private void exploreWebBrowser_ScriptNotify(object sender, NotifyEventArgs e)
         {

@@ -1,6 +1,4 @@
 using Calsania.WinRT.API.Models;
-using Calsania.WinRT.ViewModel;
-using Microsoft.Advertising.WinRT.UI;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -23,6 +21,12 @@ namespace Calsania.WinRT.UserControls
     {
 
         double prevOffset = 0.0;
+
+        public VineCollectionViewer()
+        {
+            Loaded += VineCollectionViewer_Loaded;
+            ItemClick += vineTimelineList_ItemClick;
+        }
 
         public async void Play(VineRecord vine)
         {

@@ -25,16 +25,16 @@ namespace Calsania.WinRT.ViewModels
                             switch (userViewerModel)
                             {
                                 case UsersViewerType.Revines:
-                                    currentUsers = await App.vineClient.GetRevines(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
+                                    currentUsers = await App.vineClient.GetPostReposts(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
                                     break;
                                 case UsersViewerType.Following:
-                                    currentUsers = await App.vineClient.GetFollowing(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
+                                    currentUsers = await App.vineClient.GetUserFollowing(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
                                     break;
                                 case UsersViewerType.Followers:
-                                    currentUsers = await App.vineClient.GetFollowers(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
+                                    currentUsers = await App.vineClient.GetUserFollowers(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
                                     break;
                                 case UsersViewerType.Likes:
-                                    currentUsers = await App.vineClient.GetLikes(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
+                                    currentUsers = await App.vineClient.GetPostLikes(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);
                                     break;
                             }
 

@@ -89,7 +89,7 @@ namespace Calsania.WinRT.ViewModels
         {
             try
             {
-                PendingNotificationCount = await App.vineClient.GetPendingNotificationsCount();
+                PendingNotificationCount = await App.vineClient.GetPendingNotifications();
             }
             catch
             {

@@ -77,11 +77,11 @@ namespace Calsania.WinRT.UserControls
             string avatarUrl = "";
             if (existing)
             {
-                avatarUrl = await App.vineClient.TakeExistingAvatarPic();
+                avatarUrl = await App.vineClient.SelectImageFromPicker();
             }
             else
             {
-                avatarUrl = await App.vineClient.TakeNewAvatarPic();
+                avatarUrl = await App.vineClient.SelectImageFromCamera();
             }
             try
             {
@@ -110,7 +110,7 @@ namespace Calsania.WinRT.UserControls
                 }
                 try
                 {
-                    await App.vineClient.UpdateUserProfile(userName: textbox.Text);
+                    await App.vineClient.UpdateUserProfile(username: textbox.Text);
                     vM.User.username = textbox.Text;
                 }
                 catch (Exception exc)
@@ -229,7 +229,7 @@ namespace Calsania.WinRT.UserControls
                 vM.User.twitterConnected = false;
                 try
                 {
-                    await App.vineClient.UpdateUserProfile(twitterUsername: "", twitterPassword: "", twitterToken: "");
+                    await App.vineClient.UpdateUserProfile(twitterId: "", twitterOauthToken: "", twitterOauthSecret: "");
                 }
                 catch
                 {
@@ -264,7 +264,7 @@ namespace Calsania.WinRT.UserControls
 
                 try
                 {
-                    await App.vineClient.UpdateUserProfile(facebookUserId: "", facebookToken: "");
+                    await App.vineClient.UpdateUserProfile(facebookId: "", facebookOauthToken: "");
                 }
                 catch
                 {

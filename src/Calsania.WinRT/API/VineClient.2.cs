@@ -72,7 +72,7 @@ namespace Calsania.WinRT.API
                     return false;
                 }
                 loginBusy = BusyIndicator.Start(false, "");
-                CurrentVineUser = await SignUpTwt(signUp[0], signUp[1], auth.UserId, auth.Credentials.AccessToken, auth.Credentials.OAuthToken);
+                CurrentVineUser = await RegisterWithTwitter(signUp[0], signUp[1], auth.UserId, auth.Credentials.AccessToken, auth.Credentials.OAuthToken);
                 VineAuthState = AuthenticationState.Authenticated;
             }
             EasyTracker.GetTracker().SendEvent("User", "Login", "Twitter", 0);

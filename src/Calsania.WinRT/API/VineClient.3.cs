@@ -91,7 +91,7 @@ namespace Calsania.WinRT.API {
             var pickerFile = await picker.CaptureFileAsync(CameraCaptureUIMode.Photo);
 
             if (pickerFile != null) {
-                var path = await uploadPicture(await pickerFile.OpenStreamForReadAsync());
+                var path = await PostUploadAvatar(await pickerFile.OpenStreamForReadAsync());
                 await UpdateUserProfile(avatarUrl: path);
 
                 return path;
@@ -114,7 +114,7 @@ namespace Calsania.WinRT.API {
 
             if (pickerFile != null) {
                 using (var stream = await pickerFile.OpenStreamForReadAsync()) {
-                    var path = await uploadPicture(stream);
+                    var path = await PostUploadAvatar(stream);
                     await UpdateUserProfile(avatarUrl: path);
 
                     return path;

@@ -53,37 +53,6 @@ namespace Calsania.WinRT.API
 
 
         /// <summary>
-        /// Post a repost.
-        /// </summary>
-        /// <param name="id">Post Id</param>
-        /// <returns>Repost Id</returns>
-        public async Task<long> PostRepost(long id, long repostId = 0)
-        {
-            string url = string.Format(POST_REPOST_PATH, id);
-            if (IsAuthenticated)
-            {
-                using (var client = CreateHttpClient())
-                {
-                    HttpResponseMessage response = null;
-                    if (repostId != 0)
-                    {
-                        url = url + "/" + repostId;
-                        response = await client.DeleteAsync(url);
-                    }
-                    else
-                        response = await client.PostAsync(url, null);
-                    var jsonResult = await response.Content.ReadAsStringAsync();
-                    var vineResponse = await JsonConvert.DeserializeObjectAsync<Models.RevineResponse>(jsonResult);
-                    if (vineResponse.success)
-                        return repostId==0 ? vineResponse.data.repostId : 0;
-                    else
-                        throw new Exception(vineResponse.error);
-                }
-            }
-            throw new Exception("Unauthenticated user.");
-        }
-
-        /// <summary>
         /// Get a users who repost a post.
         /// </summary>
         /// <param name="id">Post Id</param>

@@ -14,7 +14,6 @@ using Windows.UI.Xaml.Controls;
 using System.Net;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
-using Callisto;
 using Windows.UI.Popups;
 using Windows.Storage;
 using Windows.Media.Capture;
@@ -22,6 +21,7 @@ using Calsania.WinRT.Common;
 using Windows.UI.Xaml.Navigation;
 using Windows.UI.Xaml;
 using Calsania.WinRT.Helpers;
+using Calsania.WinRT.UserControls;
 using Windows.Globalization;
 using Windows.UI.Xaml.Media.Imaging;
 using Windows.Media.MediaProperties;
@@ -65,6 +65,7 @@ namespace Calsania.WinRT.API
         // Search URLs        
         const string SEARCH_USER_PATH = @"https://api.vineapp.com/users/search/";
         const string SEARCH_TAGS_PATH = @"https://api.vineapp.com/tags/search/";
+        const string SEARCH_PATH = @"https://api.vineapp.com/users/search/{0}?page={1}&size={2}";
 
         // Authentication URLs
         const string AUTH_VINE_PATH = @"https://api.vineapp.com/users/authenticate";
@@ -88,6 +89,8 @@ namespace Calsania.WinRT.API
         // Other constants
         const string TWT_CONSUMER_KEY = @"YOUR_TWITTER_CONSUMER_KEY";
         const string TWT_CONSUMER_SECRET = @"YOUR_TWITTER_CONSUMER_SECRET";
+        const int TIMELINE_SIZE = 20;
+        const int NOTIFICATIONS_SIZE = 20;
 
         public AuthenticationState VineAuthState = AuthenticationState.NotAuthenticated;
 
@@ -178,6 +181,26 @@ namespace Calsania.WinRT.API
         /// <returns></returns>
         public async Task Logout()
         {
+            var busy = BusyIndicator.Start(false, "");
+            try
+            {
+                await EasyGetPostOrDelete(AUTH_VINE_PATH, false, true);
+            }
+            catch { }
+
+            ApplicationSettings.RemoveSetting("vineCurrentUser", true);
+            CurrentVineUser = null;
+            VineAuthState = AuthenticationState.NotAuthenticated;
+            HelperEvents.CloseAllFlyouts();
+            var rootFrame = Window.Current.Content as Frame;
+            if (rootFrame == null)
+            {
+                rootFrame = new Frame();
+                Window.Current.Content = rootFrame;
+            }
+            rootFrame.Navigate(typeof(MainPage));
+            App.mainViewModel = null;
+            busy.Close();
         }
         
         private BusyIndicator loginBusy;
@@ -189,7 +212,33 @@ namespace Calsania.WinRT.API
         /// 
         public async Task<bool> ShowLogin(bool useTwitter = false)
         {
-            return false;
+            KeyValuePair<string, string> login = await LoginFlyout.GetLogin(useTwitter);
+            if (login.Key == null)
+            {
+                return false;
+            }
+            loginBusy = BusyIndicator.Start(false, "");
+            try
+            {
+                if (useTwitter)
+                {
+                    XAuthAuthorizer auth = await TwitterAuth(login.Key, login.Value);
+                    if (!await TwitterLogin(auth, login.Key))
+                    {
+                        return false;
+                    }
+                }
+                else
+                {
+                    await AuthVine(login.Key, login.Value);
+                }
+                UpdateCurrentUser();
+                return true;
+            }
+            finally
+            {
+                loginBusy.Close();
+            }
         }
 
         /// <summary>
@@ -197,16 +246,21 @@ namespace Calsania.WinRT.API
         /// </summary>        
         public async Task<bool> ConnectTwitter()
         {
-            TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
-
-            return await tcs.Task;
+            KeyValuePair<string, string> login = await LoginFlyout.GetLogin(true);
+            if (login.Key == null)
+            {
+                return false;
+            }
+            XAuthAuthorizer auth = await TwitterAuth(login.Key, login.Value);
+            await UpdateUserProfile(twitterId: auth.UserId, twitterOauthSecret: auth.Credentials.AccessToken, twitterOauthToken: auth.Credentials.OAuthToken);
+            return true;
         }
 
         public async void UpdateCurrentLocalUser()
         {
             try
             {
-                var user = await this.GetUserProfile(CurrentVineUser.userId);
+                var user = await this.GetUserProfile(CurrentVineUser.userId.ToString());
                 if (user != null)
                 {
                     CurrentVineUser.username = user.username;
@@ -233,200 +287,6 @@ namespace Calsania.WinRT.API
         public async Task<bool> Authenticate(string username, string password)
         {
             return true;
-        }
-
-        /// <summary>
-        /// Authenticates the specified authentication.
-        /// </summary>
-        /// <param name="auth">The authentication.</param>
-        /// <param name="username">The username.</param>
-        /// <returns></returns>
-        public async Task<bool> Authenticate(XAuthAuthorizer auth, string username)
-        {
-            if (auth.CredentialStore != null)
-            {
-                var vinePassword =
-                    CSecureStorage.GetText(username + "vine", true);
-                if (!string.IsNullOrWhiteSpace(vinePassword))
-                {
-                    var response =
-                        await
-                        VineTwtAuth(auth.CredentialStore.UserID.ToString(), auth.CredentialStore.OAuthToken,
-                                     auth.CredentialStore.OAuthTokenSecret);
-                    if (response == AuthenticationState.Authenticated)
-                    {
-                        return true;
-                    }
-                    else if (response == AuthenticationState.NotSignedUpYet)
-                    {
-                        // user with twitter not found at vine. So we sign him up:
-                        await ShowSignUpTwt(auth.CredentialStore.ScreenNameResponse).ContinueWith(
-                            task =>
-                                {
-                                    var result = task.Result;
-                                    SignUpTwt(auth.CredentialStore.ScreenNameResponse, result[1],
-                                                auth.CredentialStore.UserID.ToString(),
-                                                auth.CredentialStore.OAuthTokenSecret,
-                                                auth.CredentialStore.OAuthToken).ContinueWith(task1 =>
-                                                    {
-                                                        var userData = task1.Result;
-                                                        if (userData != null)
-                                                        {
-                                                            CSecureStorage.AddText(userData.username + "vine",
-                                                                                    result[0], true);
-                                                        }
-                                                    });
-                                });
-                        return true;
-                    }
-                }
-                else
-                {
-                    var result = await ShowSignUpTwt(auth.CredentialStore.ScreenNameResponse);
-
-                    var userData = await SignUpTwt(auth.CredentialStore.ScreenNameResponse, result[1],
-                                                    auth.CredentialStore.ScreenNameResponse,
-                                                    auth.CredentialStore.OAuthToken,
-                                                    auth.CredentialStore.OAuthTokenSecret);
-                    if (userData != null)
-                    {
-                        CSecureStorage.AddText(userData.username + "vine", result[0], true);
-                        return true;
-                    }
-                }
-            }
-            return false;
-        }
-
-        /// <summary>
-        /// x as twt login.
-        /// </summary>
-        /// <param name="username">The username.</param>
-        /// <param name="password">The password.</param>
-        /// <returns></returns>
-        async Task<XAuthAuthorizer> XAuthTwitterLogin(string username, string password)
-        {
-            XAuthAuthorizer auth =
-                new XAuthAuthorizer
-                    {
-                        CredentialStore =
-                            new XAuthCredentialStore(TWT_CONSUMER_KEY, TWT_CONSUMER_SECRET)
-                            {
-                                UserName = username,
-                                Password = password
-                            }
-
-                    };
-
-            int counter = 0;
-            Exception savedEx = null;
-            while (true)
-            {
-                try
-                {
-                    await auth.AuthorizeAsync();
-                    break;
-                }
-                catch (Exception ex)
-                {
-                    savedEx = ex;
-                    counter++;
-
-                    if (counter > 5) break;
-
-                    await Task.Delay(2000);
-                }
-            }
-
-            if (counter > 5 && savedEx != null)
-            {
-                MessageDialog md = new MessageDialog(savedEx.Message, savedEx.Source);
-                await md.ShowAsync();
-            }
-
-            return auth;
-        }
-
-        /// <summary>
-        /// Vines the twt auth.
-        /// </summary>
-        /// <param name="twitterId">The twitter id.</param>
-        /// <param name="twitterOauthSecret">The twitter oauth secret.</param>
-        /// <param name="twitterOauthToken">The twitter oauth token.</param>
-        /// <returns></returns>
-        async Task<AuthenticationState> VineTwtAuth(string twitterId, string twitterOauthSecret,
-                                                      string twitterOauthToken)
-        {
-            return AuthenticationState.NotAuthenticated;
-        }
-
-        /// <summary>
-        /// Shows the sign up twt.
-        /// </summary>
-        /// <param name="username">The username.</param>
-        /// <returns></returns>
-        async Task<string[]> ShowSignUpTwt(string username)
-        {
-            var psdBox = new PasswordBox()
-                {
-                    Data =
-                        new PasswordData()
-                            {
-                                Message = "Enter password to use with Vineapp as " + username,
-                                ValidationError = new ValidationError(),
-                                WaterMark = "password"
-                            }
-                };
-            var phnBox = new TextBox()
-                {
-                    Data =
-                        new TextData()
-                            {
-                                Message = "Enter the phone number you want to use with vine (optional)",
-                                ValidationError = new ValidationError(),
-                                WaterMark = "Phone number"
-                            },
-                    
-                };
-            phnBox.TextChanged += (sender, args) =>
-                {
-                    Match match = Regex.Match(((TextBox)sender).Text, @"^\+?[0-9]*$",
-                                              RegexOptions.Compiled | RegexOptions.IgnoreCase | RegexOptions.Singleline);
-                    if (!match.Success)
-                    {
-                        phnBox.Data.ValidationError.Errors.Add(
-                            "Invalid phone number. phone number should consist of digits only");
-                    }
-
-                    ((TextBox)sender).DataContext = ((TextBox)sender).Text;
-                };
-
-
-            StackPanel sPanel = new StackPanel()
-                {
-                    Orientation = Orientation.Vertical
-                };
-
-            sPanel.Children.Add(psdBox);
-            sPanel.Children.Add(phnBox);            
-
-            var dlg = new CustomDialog()
-                {
-                    Content = sPanel,
-                    Title =
-                        "Enter the rest of user info to sign up with vine using your twitter credentials with username, " +
-                        username,
-                    PrimaryButtonText = "Sign up"
-                };
-
-            dlg.Closing += (sender, args) =>
-                {
-                    var customDlg = (CustomDialog)sender;                    
-                    args.Cancel = !customDlg.HasNoError(phnBox.Data.ValidationError, psdBox.Data.ValidationError);
-                };
-
-            await dlg.ShowAsync();
-            return new string[] {psdBox.Text, phnBox.Text}; // 0 = password , 1 = phone number                        
         }
 
         /// <summary>
@@ -457,37 +317,9 @@ namespace Calsania.WinRT.API
             return null;
         }
 
-        /// <summary>
-        /// Called when [reset].
-        /// </summary>
-        /// <param name="email">The email.</param>
-        /// <returns></returns>
-        public async Task ResetPassword(string email)
-        {
-            var mds = new MessageDialog("Reset password request will be sent to " + email);
-            mds.Commands.Add(new UICommand("Send", SendReset));
-            mds.Commands.Add(new UICommand("Cancel"));
-
-            await mds.ShowAsync();
-        }
-
-        private async void SendReset(IUICommand command)
-        {
-        }
-
         #endregion
 
         #region User Profile
-
-        /// <summary>
-        /// Gets the user profile.
-        /// </summary>
-        /// <param name="id">The identifier.</param>
-        /// <returns></returns>
-        public async Task<UserProfile> GetUserProfile(string id)
-        {
-            return null;
-        }
 
         public event EventHandler FinishedFbookAuth;
         private BusyIndicator waiting;
@@ -521,7 +353,7 @@ namespace Calsania.WinRT.API
         /// <param name="token">The token.</param>
         public async void VineFinishFbookAuth(string token)
         {
-            var userProfile = await this.GetUserProfile(CurrentVineUser.userId);
+            var userProfile = await this.GetUserProfile(CurrentVineUser.userId.ToString());
             await this.UpdateUserProfile(
                 username: userProfile.username,
                 email: userProfile.email,
@@ -538,40 +370,6 @@ namespace Calsania.WinRT.API
             this.IsWaiting = false;
             if (this.FinishedFbookAuth != null)
                 this.FinishedFbookAuth(this, null);
-        }
-
-        /// <summary>
-        /// Gets the facebook identifier.
-        /// </summary>
-        /// <param name="token">The token.</param>
-        /// <returns></returns>
-        async Task<string> GetFacebookId(string token)
-        {
-            return null;
-        }
-
-        /// <summary>
-        /// Updates the user profile.
-        /// </summary>
-        /// <param name="username">The username.</param>
-        /// <param name="email">The email.</param>
-        /// <param name="description">The description.</param>
-        /// <param name="location">The location.</param>
-        /// <param name="phoneNumber">The phone number.</param>
-        /// <param name="avatarUrl">The avatar URL.</param>
-        /// <param name="facebookId">The facebook identifier.</param>
-        /// <param name="facebookOauthToken">The facebook oauth token.</param>
-        /// <param name="twitterId">The twitter identifier.</param>
-        /// <param name="twitterOauthToken">The twitter oauth token.</param>
-        /// <param name="twitterOauthSecret">The twitter oauth secret.</param>
-        /// <param name="private">if set to <c>true</c> [private].</param>
-        /// <returns></returns>
-        public async Task UpdateUserProfile(string username = null, string email = null, string description = null,
-                                              string location = null, string phoneNumber = null, string avatarUrl = null,
-                                              string facebookId = null, string facebookOauthToken = null,
-                                              string twitterId = null, string twitterOauthToken = null,
-                                              string twitterOauthSecret = null, bool? @private = null)
-        {
         }
 
         /// <summary>
@@ -672,36 +470,6 @@ namespace Calsania.WinRT.API
         }
 
         /// <summary>
-        /// Follow a User
-        /// </summary>
-        /// <param name="id">id of user to follow</param>
-        /// <param name="isUnfollow"></param>
-        /// <returns></returns>
-        public async Task FollowUser(long id, bool isUnfollow = false)
-        {
-        }
-
-        /// <summary>
-        /// Blocks the user.
-        /// </summary>
-        /// <param name="id">The id.</param>
-        /// <param name="blockedUserId">The blocked user identifier.</param>
-        /// <param name="isUnblock">if set to <c>true</c> [is unblock].</param>
-        /// <returns></returns>
-        public async Task BlockUser(long id, long blockedUserId, bool isUnblock = false)
-        {
-        }
-
-        /// <summary>
-        /// Reports the user.
-        /// </summary>
-        /// <param name="id">The id.</param>
-        /// <returns></returns>
-        public async Task ReportUser(long id)
-        {
-        }
-
-        /// <summary>
         /// Protects the revines mode.
         /// </summary>
         /// <param name="id">The id.</param>
@@ -709,18 +477,6 @@ namespace Calsania.WinRT.API
         /// <returns></returns>
         public async Task FollowRevines(long id, bool isUnfollow = false)
         {
-        }
-
-        /// <summary>
-        /// Gets the notifications.
-        /// </summary>
-        /// <param name="page">The page.</param>
-        /// <param name="anchor">The anchor.</param>
-        /// <param name="size">The size.</param>
-        /// <returns></returns>
-        public async Task<Notifications> GetNotifications(int page = -1, long anchor = -1L, int size = 20)
-        {
-            return new Notifications();
         }
 
         #endregion

@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Windows.UI.Xaml.Data;
 using System.Collections.ObjectModel;
 
@@ -9,11 +10,16 @@ namespace Calsania.WinRT.Models
         private Func<bool> _hasMoreItems;
         private Func<uint, Windows.Foundation.IAsyncOperation<LoadMoreItemsResult>> _loadMoreItems;
 
-        public IncrementalObservableCollection(Func<bool> hasMoreItems, Func<uint, Windows.Foundation.IAsyncOperation<LoadMoreItemsResult>> loadMoreItems)
+        public IncrementalObservableCollection(Func<bool> hasMoreItemsImpl, Func<uint, Windows.Foundation.IAsyncOperation<LoadMoreItemsResult>> loadMoreItemsImpl)
             : base()
         {
-            _hasMoreItems = hasMoreItems;
-            _loadMoreItems = loadMoreItems;
+            _hasMoreItems = hasMoreItemsImpl;
+            _loadMoreItems = loadMoreItemsImpl;
+        }
+
+        public IncrementalObservableCollection(Func<bool> hasMoreItemsImpl, Func<uint, Task<LoadMoreItemsResult>> loadMoreItemsImpl)
+            : this(hasMoreItemsImpl, count => loadMoreItemsImpl(count).AsAsyncOperation())
+        {
         }
 
         public bool HasMoreItems

@@ -80,7 +80,7 @@ namespace Calsania.WinRT.UserControls
             {
                 try
                 {
-                    await App.vineClient.FollowRevines(user.userId, user.repostsEnabled);
+                    await App.vineClient.RepostFollow(user.userId, user.repostsEnabled);
                     user.repostsEnabled = !user.repostsEnabled;
 
                     System.Diagnostics.Debug.WriteLine("FollowRevines call complete");

@@ -111,7 +111,7 @@ namespace Calsania.WinRT.UserControls
                 else
                     { data.myRepostId = 0; } //assume success and go from that
 
-                var newValue = await App.vineClient.PostRevine(data.postId, saveOriginalCount);
+                var newValue = await App.vineClient.PostRepost(data.postId, saveOriginalCount);
                 data.myRepostId = newValue;
             }
             catch
@@ -321,7 +321,7 @@ namespace Calsania.WinRT.UserControls
                 deleteVine.Click += (async (s1, e1) =>
                     {
                         //Delete the post
-                        await App.vineClient.DeleteVine(data.postId);
+                        await App.vineClient.DeletePost(data.postId);
 
                         //Raise event to parent to do something (like remove the post from a list)
                         this.VineDeleted(DataContext as VineRecord, EventArgs.Empty);               

@@ -152,7 +152,7 @@ namespace Calsania.WinRT.UserControls
                 viewModel.IsAvatarUploading = true;
                 try
                 {
-                    await App.vineClient.UpdateUserProfile(avatarData: "");
+                    await App.vineClient.UpdateUserProfile(avatarUrl: "");
                     viewModel.User.avatarUrl = "default";
                 }
                 catch
@@ -183,9 +183,9 @@ namespace Calsania.WinRT.UserControls
 
             string newUrl = "";
             if (existing == true)
-                newUrl = await App.vineClient.TakeExistingAvatarPic();
+                newUrl = await App.vineClient.SelectImageFromPicker();
             else
-                newUrl = await App.vineClient.TakeNewAvatarPic();
+                newUrl = await App.vineClient.SelectImageFromCamera();
 
             try
             {

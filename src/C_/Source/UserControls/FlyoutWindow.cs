@@ -21,6 +21,13 @@ namespace Calsania.WinRT.UserControls
         public static readonly DependencyProperty HeaderForegroundBrushProperty = DependencyProperty.Register("HeaderForegroundBrush", typeof(SolidColorBrush), typeof(FlyoutWindow), new PropertyMetadata(new SolidColorBrush(Colors.White), null));
         private Popup popup;
 
+        public FlyoutWindow()
+        {
+            this.DefaultStyleKey = typeof(FlyoutWindow);
+            this.Loaded += FlyoutWindow_Loaded;
+            this.Unloaded += FlyoutWindow_Unloaded;
+        }
+
         public void Close()
         {
             this.popup.IsOpen = false;

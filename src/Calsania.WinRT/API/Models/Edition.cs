@@ -11,6 +11,8 @@ namespace Calsania.WinRT.API.Models
         private bool _curr;
         [JsonIgnore]
         public bool isCurrent { get { return _curr; } set { _curr = value; NotifyPropertyChanged("isCurrent"); } }
+        [JsonIgnore]
+        public bool IsSystemRegion { get { return editionId == App.vineClient.CurrentEdition; } }
     }
 
     public class EditionResponse : BaseResponse

@@ -12,6 +12,9 @@ namespace Calsania.WinRT.API.Models
         public string edition { get; set; }
         public bool twitterConnected { get; set; }
         public bool facebookConnected { get; set; }
+        public string location { get; set; }
+        public string phoneNumber { get; set; }
+        public bool @private { get; set; }
     }
 
     public class UserAuthenticationResponse : BaseResponse

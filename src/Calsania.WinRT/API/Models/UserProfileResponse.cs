@@ -1,5 +1,6 @@
 using Calsania.WinRT.Models;
 using Newtonsoft.Json;
+using Windows.UI.Xaml;
 
 namespace Calsania.WinRT.API.Models
 {
@@ -12,6 +13,12 @@ namespace Calsania.WinRT.API.Models
         {
             get { return userId == App.vineClient.CurrentVineUser.userId; }
         }
+        [JsonIgnore]
+        public Visibility followVis { get { return IsMe ? Visibility.Collapsed : Visibility.Visible; } }
+
+        [JsonIgnore]
+        public Visibility settingsVis { get { return IsMe ? Visibility.Visible : Visibility.Collapsed; } }
+
         public int followerCount { get; set; }
         public bool includePromoted { get; set; }
         public long userId { get; set; }
@@ -125,6 +132,8 @@ namespace Calsania.WinRT.API.Models
         public bool blocking { get; set; }
 
         public string twitterId { get; set; }
+        public string twitterOauthToken { get; set; }
+        public string twitterOauthSecret { get; set; }
 
         private bool _following;
         public bool following { get { return _following; } set { _following = value; NotifyPropertyChanged("following"); } }

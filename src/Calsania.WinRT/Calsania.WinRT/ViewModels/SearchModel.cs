@@ -46,9 +46,9 @@ namespace Calsania.WinRT.ViewModels
                 {
                     IsLoading = true;
                     if (isTags)
-                        currentTagSearch = await App.vineClient.SearchTag(this.query, (int)currentTagSearch.nextPage, currentTagSearch.anchor, 20);
+                        currentTagSearch = await App.vineClient.GetTag(this.query, (int)currentTagSearch.nextPage, 20, currentTagSearch.anchor ?? 0);
                     else
-                        currentUserSearch = await App.vineClient.SearchUser(this.query, (int)currentUserSearch.nextPage, currentUserSearch.anchor, 20);
+                        currentUserSearch = await App.vineClient.GetUser(this.query, (int)currentUserSearch.nextPage, 20, currentUserSearch.anchor ?? 0);
                     int i = 0;
                     while (i < (isTags ? currentTagSearch.records.Count : currentUserSearch.records.Count))
                     {

@@ -68,7 +68,7 @@ namespace Calsania.WinRT.ViewModels
             }
             else
             {
-                currentVineTimeline = await App.vineClient.GetTimeline(-1, -1, "", false, false, true, false, true, (int)currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                currentVineTimeline = await App.vineClient.GetTimeline(id, -1, "", true, false, false, false, true, (int)currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
                 VineFeed.Clear();
                 for (int i = 0; i < currentVineTimeline.records.Count; i++)
                 {

@@ -150,7 +150,7 @@ namespace Calsania.WinRT.API
                 string facebookId = await GetFacebookId(token);
                 await client.UpdateUserProfile(username, null, description, location, phoneNumber, ownerId,
                     facebookId, token);
-                FacebookConnected?.Invoke(null, null);
+                FinishedFbookAuth?.Invoke(null, null);
             }
             catch (Exception ex)
             {

@@ -28,6 +28,13 @@ namespace Calsania.WinRT.UserControls
         }
         #endregion
 
+        public PullToRefreshListView()
+        {
+            InitializeComponent();
+            SizeChanged += OnSizeChanged;
+            _projection = new PlaneProjection();
+        }
+
         #region Static Update
 
         public ListViewSelectionMode SelectionMode

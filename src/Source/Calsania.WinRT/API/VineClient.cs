@@ -110,7 +110,7 @@ namespace Calsania.WinRT.API
         {
             if (IsAuthenticated)
             {
-                var url = API_BASE_URL + "/notifications";
+                var url = BASE_API_ENDPOINT + "/notifications";
                 if (page != -1 && anchor != -1)
                     url += string.Format("?ia=true&page={0}&size={1}&anchor={2}", page, size, anchor);
                 else

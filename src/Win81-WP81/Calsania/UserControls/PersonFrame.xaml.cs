@@ -1,4 +1,3 @@
-using Calsania.WinRT.ViewConverters;
 using System;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
@@ -12,6 +11,11 @@ namespace Calsania.WinRT.UserControls
         public static readonly DependencyProperty ListPaddingProperty =
             DependencyProperty.Register("ListPadding", typeof(Thickness), typeof(PersonFrame),
             new PropertyMetadata(new Thickness(0), listPaddingCallback));
+
+        public PersonFrame()
+        {
+            InitializeComponent();
+        }
 
         private void vM_VinesLoaded(object sender, EventArgs e)
         {

@@ -1,5 +1,4 @@
 using Calsania.WinRT.API;
-using Calsania.WinRT.API.JsonObjects;
 using Calsania.WinRT.Common;
 using Calsania.WinRT.Helpers;
 using GoogleAnalytics;
@@ -56,7 +55,7 @@ namespace Calsania.WinRT.UserControls
                 isUploading = true;
                 try
                 {
-                    urls = await App.vineClient.UploadVideoAndThumbnail(video, thumbnail);
+                    urls = await App.vineClient.UploadAsync(video, thumbnail);
                 }
                 catch
                 {
@@ -108,7 +107,7 @@ namespace Calsania.WinRT.UserControls
             busy.UpdateBusyStatus("Posting to Vine...");
             try
             {
-                long permalink = await App.vineClient.PostVine(descriptionText.Text, urls.Key, urls.Value,
+                long permalink = await App.vineClient.PublishAsync(descriptionText.Text, urls.Key, urls.Value,
                 (facebookSwitch.IsOn) ? (bool?)true : null, (twitterSwitch.IsOn) ? (bool?)true : null);
                 HelperEvents.CloseAllFlyouts();
                 EasyTracker.GetTracker().SendEvent("Post", "New", permalink.ToString(), 0);

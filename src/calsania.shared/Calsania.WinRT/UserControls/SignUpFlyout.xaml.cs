@@ -129,7 +129,7 @@ namespace Calsania.WinRT.UserControls
 
             try
             {
-                App.vineClient.CurrentVineUser = await App.vineClient.SignUp(s[0], s[1], s[2], s[3]);
+                App.vineClient.CurrentVineUser = await App.vineClient.RegisterUser(s[0], s[1], s[2], s[3]);
                 App.vineClient.VineAuthState = AuthenticationState.Authenticated;
                 App.vineClient.UpdateCurrentLocalUser();
                 bi.Close();

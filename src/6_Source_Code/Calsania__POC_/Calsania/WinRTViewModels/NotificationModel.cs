@@ -3,7 +3,6 @@ using Calsania.WinRT.API;
 using Calsania.WinRT.API.Models;
 using Calsania.WinRT.Models;
 using System.Runtime.InteropServices.WindowsRuntime;
-using WinRTXamlToolkit.Controls.Extensions;
 using System.Runtime.CompilerServices;
 using Windows.UI.Xaml.Data;
 using Windows.Foundation;

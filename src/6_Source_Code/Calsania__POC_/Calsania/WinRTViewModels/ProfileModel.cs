@@ -4,7 +4,6 @@ using Calsania.WinRT.API;
 using Calsania.WinRT.API.Models;
 using Calsania.WinRT.Models;
 using System.Runtime.InteropServices.WindowsRuntime;
-using WinRTXamlToolkit.Controls.Extensions;
 using System.Runtime.CompilerServices;
 using Windows.UI.Xaml.Data;
 using Windows.Foundation;
@@ -99,7 +98,7 @@ namespace Calsania.WinRT.ViewModels
                     {
                         IsLoading = true;
                         var nextPage = currentUserTimeline.nextPage;
-                        currentUserTimeline = await App.vineClient.GetTimeline(userId, -1, "", false, false, false, false, true, (int)currentUserTimeline.nextPage, currentUserTimeline.anchor, count: 20, includeReposts: true);
+                        currentUserTimeline = await App.vineClient.GetTimeline(userId, -1, "", false, false, false, false, true, (int)currentUserTimeline.nextPage, currentUserTimeline.anchor, size: 20, showRevines: true);
 
                         // Simple memory management
                         if (VineUserTimeline.Count >= 200)
@@ -150,7 +149,7 @@ namespace Calsania.WinRT.ViewModels
             }
             else
             {
-                currentUserTimeline = await App.vineClient.GetTimeline(User.userId, -1, "", false, false, false, false, true, (int)currentUserTimeline.nextPage, currentUserTimeline.anchor, count: 20, includeReposts: true);
+                currentUserTimeline = await App.vineClient.GetTimeline(User.userId, -1, "", false, false, false, false, true, (int)currentUserTimeline.nextPage, currentUserTimeline.anchor, size: 20, showRevines: true);
 
                 VineUserTimeline.Clear();
                 for (var i = 0; i < currentUserTimeline.records.Count; i++)

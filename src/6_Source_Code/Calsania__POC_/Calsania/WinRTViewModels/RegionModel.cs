@@ -30,7 +30,7 @@ namespace Calsania.WinRT.ViewModels
         private async void loadEditions()
         {
             IsLoading = true;
-            Editions = await App.vineClient.GetEditions();
+            Editions = await App.vineClient.GetEditionsAsync();
             IsLoading = false;
         }
     }

@@ -76,7 +76,7 @@ namespace Calsania.WinRT.ViewModels
             List<RichComment> TempRichComments = new List<RichComment>();
             for (int i = 0; i < comments.Count; i++)
             {
-                TempRichComments.Add(comments[i]);
+                TempRichComments.Add((RichComment)comments[i]);
             }
 
             return TempRichComments;

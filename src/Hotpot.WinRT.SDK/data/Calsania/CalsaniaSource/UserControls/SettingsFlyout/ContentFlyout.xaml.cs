@@ -10,7 +10,6 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using Calsania.WinRT.Locations;
 using Calsania.WinRT.API.Models;
 
 namespace Calsania.WinRT.UserControls.SettingsFlyout
@@ -80,7 +79,7 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
                     info.Commands.Add(new UICommand("Mark", async (ui) => {
                         try
                         {
-                            await App.vineClient.MarkExplicitContent(true);
+                            await App.vineClient.ExplicitToggle(true);
                             (this.DataContext as UserProfile).explicitContent = sending.IsOn;
                         }
                         catch (Exception ex)
@@ -97,7 +96,7 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
                 {
                     try
                     {
-                        await App.vineClient.MarkExplicitContent(false);
+                        await App.vineClient.ExplicitToggle(false);
                         (this.DataContext as UserProfile).explicitContent = sending.IsOn;
                     }
                     catch (Exception ex)

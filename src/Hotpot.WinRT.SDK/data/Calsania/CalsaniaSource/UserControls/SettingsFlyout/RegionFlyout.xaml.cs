@@ -10,7 +10,6 @@ using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Input;
 using Windows.UI.Xaml.Media;
 using Windows.UI.Xaml.Navigation;
-using Calsania.WinRT.Locations;
 using Calsania.WinRT.UserControls.SettingsFlyout;
 using Calsania.WinRT.API.Models;
 
@@ -41,7 +40,7 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
                 try
                 {
                     //inside a try block in case of an exception.
-                    await App.vineClient.UpdateRegion(newSelection.editionId);
+                    await App.vineClient.UpdateEdition(newSelection.editionId);
                 }
                 catch
                 {

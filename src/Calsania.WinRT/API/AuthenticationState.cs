@@ -1,0 +1,10 @@
+namespace Calsania.WinRT.API
+{
+    public enum AuthenticationState
+    {
+        NotAuthenticated,
+        Authenticated,
+        NotSignedUpYet,
+        NewUser
+    }
+}

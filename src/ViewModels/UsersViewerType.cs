@@ -1,0 +1,10 @@
+namespace Calsania.WinRT.ViewModels
+{
+    public enum UsersViewerType
+    {
+        Likes,
+        Revines,
+        Followers,
+        Following
+    }
+}
