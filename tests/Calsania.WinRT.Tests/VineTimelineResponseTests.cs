@@ -24,6 +24,8 @@ namespace Calsania.WinRT.Tests
 
             Assert.Equal("1 person like this", first.likedCountStr);
             Assert.Equal("", second.likedCountStr);
+            first.likes.count = 3;
+            Assert.Equal("3 people like this", first.likedCountStr);
             Assert.Equal("1 revine", first.revinedCountStr);
             Assert.Equal("12,500 revines", second.revinedCountStr);
             Assert.Equal("See 2 older comments", first.seeCommentStr);
