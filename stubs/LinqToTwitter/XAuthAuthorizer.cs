@@ -31,20 +31,16 @@ namespace LinqToTwitter
     public enum TwitterErrorStatus
     {
         Success,
-        RequestProcessingException,
-        TwitterApiError
+        RequestProcessingException
     }
 
     public class User
     {
-        public string Identifier { get; set; }
-        public string ScreenName { get; set; }
     }
 
     public class TwitterAsyncResponse<T>
     {
         public TwitterErrorStatus Status { get; set; }
-        public T State { get; set; }
     }
 
     public class TwitterContext
