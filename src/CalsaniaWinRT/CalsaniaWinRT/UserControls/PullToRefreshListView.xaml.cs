@@ -3,6 +3,7 @@ using System.Collections;
 using System.Linq;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Data;
 using Windows.UI.Xaml.Media;
 using System.Collections.ObjectModel;
 using Windows.UI.Xaml.Markup;
@@ -10,7 +11,7 @@ using Calsania.WinRT.Helpers;
 
 namespace Calsania.WinRT.UserControls
 {
-    public partial class PullToRefreshListView : UserControl, IComponentConnector
+    public partial class PullToRefreshListView : UserControl
     {
         #region Private
 
@@ -21,6 +22,14 @@ namespace Calsania.WinRT.UserControls
         private bool _loaded;
         private ScrollViewer _scrollViewer;
         public ObservableCollection<object> ListItemSource;
+        public ListView TheListView;
+        private Grid PullToRefreshGrid;
+        private Image RefreshArrow;
+        private ProgressRing ProgressRing;
+        private TextBlock RefreshText;
+        private ScrollViewer OuterScrollViewer;
+        private Grid TopPaddingGrid;
+        private Grid ContentGrid;
 
         public DependencyObject ContainerFromItem(object obj)
         {
@@ -30,7 +39,22 @@ namespace Calsania.WinRT.UserControls
 
         public PullToRefreshListView()
         {
-            InitializeComponent();
+            Application.LoadComponent(this, new Uri("ms-appx:///CalsaniaWinRT/CalsaniaWinRT/UserControls/PullToRefreshListView.xaml"));
+            TheListView = (ListView)FindName("TheListView");
+            PullToRefreshGrid = (Grid)FindName("PullToRefreshGrid");
+            RefreshArrow = (Image)FindName("RefreshArrow");
+            ProgressRing = (ProgressRing)FindName("ProgressRing");
+            RefreshText = (TextBlock)FindName("RefreshText");
+            OuterScrollViewer = (ScrollViewer)FindName("OuterScrollViewer");
+            TopPaddingGrid = (Grid)FindName("TopPaddingGrid");
+            ContentGrid = (Grid)FindName("ContentGrid");
+            Loaded += PullToRefreshListView_OnLoaded;
+            Unloaded += PullToRefreshListView_OnUnloaded;
+            OuterScrollViewer.ViewChanged += OuterScrollViewer_OnViewChanged;
+            TheListView.ItemClick += ListView_OnItemClick;
+            TheListView.SelectionChanged += TheListView_OnSelectionChanged;
+            TheListView.Loaded += TheListView_OnLoaded;
+            TheListView.Unloaded += TheListView_OnUnloaded;
             SizeChanged += OnSizeChanged;
             _projection = new PlaneProjection();
         }
@@ -156,6 +180,7 @@ namespace Calsania.WinRT.UserControls
             if (listView != null)
             {
                 var value = (DataTemplate)dependencyPropertyChangedEventArgs.NewValue;
+                listView.TheListView.SetBinding(ListViewBase.HeaderProperty, new Binding());
                 listView.TheListView.HeaderTemplate = value;
             }
         }
