@@ -360,7 +360,7 @@ namespace Calsania.WinRT.API
                 description: userProfile.description,
                 location: userProfile.location,
                 phoneNumber: userProfile.phoneNumber,
-                avatarUrl: userProfile.avatarUrl,
+                avatarUrl: userProfile.jsonAvatarUrl,
                 facebookId: await GetFacebookId(token),
                 facebookOauthToken: token,
                 twitterId: userProfile.twitterId,

@@ -19,7 +19,7 @@ namespace Calsania.WinRT.UserControls
             var userModel = new ProfileModel();
             this.DataContext = userModel;
             userModel.LoadViewModel(userId);
-            if (userId == App.vineClient.CurrentVineUser.userId)
+            if (userId != App.vineClient.CurrentVineUser.userId)
             {
                 this.OptionButtonVisibility = Visibility.Visible;
             }
