@@ -12,10 +12,11 @@ namespace Calsania.WinRT.API
         /// <summary>
         /// Remove a comment from a post that you have exclusively made (you cannot remove comments of others)
         /// </summary>
+        /// <param name="postId">The id of the post the comment is on</param>
         /// <param name="id">The id of the comment</param>
-        public async Task DeleteComment(long id)
+        public async Task DeleteComment(long postId, long id)
         {
-            await EasyGetPostOrDelete(POST_PATH + id,
+            await EasyGetPostOrDelete(string.Format(POST_COMMENT_PATH, postId) + "/" + id,
                 isPost: false,
                 isDelete: true);
         }

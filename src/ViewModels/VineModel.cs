@@ -159,11 +159,20 @@ namespace Calsania.WinRT.ViewModels
             }
             else
             {
-                currentVineTimeline = await App.vineClient.GetTimeline(
-                -1, -1, "",
-                false, false, false, true, true, currentVineTimeline.nextPage.Value,
-                currentVineTimeline.anchor, 20, true
-                );
+                try
+                {
+                    currentVineTimeline = await App.vineClient.GetTimeline(
+                    -1, -1, "",
+                    false, false, false, true, true, currentVineTimeline.nextPage.Value,
+                    currentVineTimeline.anchor, 20, true
+                    );
+                }
+                catch
+                {
+                    if (OnErrorLoading != null)
+                        OnErrorLoading(null, null);
+                    return;
+                }
                 VineFeed.Clear();
                 for (int i = 0; i < currentVineTimeline.records.Count; i++)
                     VineFeed.Add(currentVineTimeline.records[i]);

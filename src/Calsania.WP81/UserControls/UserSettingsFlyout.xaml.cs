@@ -234,13 +234,20 @@ namespace Calsania.WinRT.UserControls
                 catch
                 {
                     vM.User.twitterConnected = true;
-                    throw;
+                    MessageBox.Show("Failed to disconnect Twitter.");
                 }
             }
             else
             {
-                var on = await App.vineClient.ConnectTwitter();
-                vM.User.twitterConnected = on;
+                try
+                {
+                    var on = await App.vineClient.ConnectTwitter();
+                    vM.User.twitterConnected = on;
+                }
+                catch (Exception exc)
+                {
+                    MessageBox.Show(exc.Message);
+                }
             }
         }
 
@@ -269,7 +276,7 @@ namespace Calsania.WinRT.UserControls
                 catch
                 {
                     vM.User.facebookConnected = true;
-                    throw;
+                    MessageBox.Show("Failed to disconnect Facebook.");
                 }
             }
         }

@@ -66,7 +66,7 @@ namespace Calsania.WinRT.API
                     return false;
                 }
                 string[] signUp = await ShowSignUpTwt(auth.Credentials.ScreenName);
-                if (string.IsNullOrEmpty(username))
+                if (string.IsNullOrEmpty(signUp[0]))
                 {
                     VineAuthState = AuthenticationState.NotAuthenticated;
                     return false;

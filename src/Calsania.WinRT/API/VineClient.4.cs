@@ -132,7 +132,7 @@ namespace Calsania.WinRT.API
         public async Task<Models.UserSearch> SearchUsers(string query, int page = 1, long? anchor = null, int size = 50)
         {
             if (!IsAuthenticated) throw new Exception("Unauthenticated user.");
-            var url = string.Format(SEARCH_PATH, query, page, size);
+            var url = string.Format(SEARCH_PATH, Uri.EscapeDataString(query), page, size);
             if (anchor.HasValue)
                 url += "&anchor=" + anchor;
             using (var client = CreateHttpClient())

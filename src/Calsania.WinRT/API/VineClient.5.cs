@@ -153,7 +153,7 @@ namespace Calsania.WinRT.API
                     vanityUrlEnabled = true
                 };
 
-                var response = await client.PostAsync(NEW_POST_PATH, new StringContent(await JsonConvert.SerializeObjectAsync(postRequest)));
+                var response = await client.PostAsync(NEW_POST_PATH, new StringContent(await JsonConvert.SerializeObjectAsync(postRequest), System.Text.Encoding.UTF8, "application/json"));
                 var responseString = await response.Content.ReadAsStringAsync();
 
                 var vineApiResponse = await JsonConvert.DeserializeObjectAsync<NewPostResponse>(responseString);

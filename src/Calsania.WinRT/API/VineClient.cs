@@ -353,20 +353,29 @@ namespace Calsania.WinRT.API
         /// <param name="token">The token.</param>
         public async void VineFinishFbookAuth(string token)
         {
-            var userProfile = await this.GetUserProfile(CurrentVineUser.userId.ToString());
-            await this.UpdateUserProfile(
-                username: userProfile.username,
-                email: userProfile.email,
-                description: userProfile.description,
-                location: userProfile.location,
-                phoneNumber: userProfile.phoneNumber,
-                avatarUrl: userProfile.jsonAvatarUrl,
-                facebookId: await GetFacebookId(token),
-                facebookOauthToken: token,
-                twitterId: userProfile.twitterId,
-                twitterOauthToken: userProfile.twitterOauthToken,
-                twitterOauthSecret: userProfile.twitterOauthSecret,
-                @private: userProfile.@private);
+            try
+            {
+                var userProfile = await this.GetUserProfile(CurrentVineUser.userId.ToString());
+                await this.UpdateUserProfile(
+                    username: userProfile.username,
+                    email: userProfile.email,
+                    description: userProfile.description,
+                    location: userProfile.location,
+                    phoneNumber: userProfile.phoneNumber,
+                    avatarUrl: userProfile.jsonAvatarUrl,
+                    facebookId: await GetFacebookId(token),
+                    facebookOauthToken: token,
+                    twitterId: userProfile.twitterId,
+                    twitterOauthToken: userProfile.twitterOauthToken,
+                    twitterOauthSecret: userProfile.twitterOauthSecret,
+                    @private: userProfile.@private);
+            }
+            catch (Exception ex)
+            {
+                this.IsWaiting = false;
+                MessageBox.Show(ex.Message, "Facebook Error");
+                return;
+            }
             this.IsWaiting = false;
             if (this.FinishedFbookAuth != null)
                 this.FinishedFbookAuth(this, null);

@@ -87,7 +87,18 @@ namespace Calsania.WinRT.ViewModels
 
             if (VineFeed != null)
             {
-                currentVineTimeline = await App.vineClient.GetTimeline(-1, channel, "", false, false, false, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                try
+                {
+                    currentVineTimeline = await App.vineClient.GetTimeline(-1, channel, "", false, false, false, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                }
+                catch
+                {
+                    if (ErrorLoading != null)
+                    {
+                        ErrorLoading(null, null);
+                    }
+                    return;
+                }
                 VineFeed.Clear();
                 for (int i = 0; i < currentVineTimeline.records.Count; i++)
                 {
@@ -155,7 +166,18 @@ namespace Calsania.WinRT.ViewModels
 
             if (VineFeed != null)
             {
-                currentVineTimeline = await App.vineClient.GetTimeline(-1, -1, tag, false, false, false, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                try
+                {
+                    currentVineTimeline = await App.vineClient.GetTimeline(-1, -1, tag, false, false, false, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                }
+                catch
+                {
+                    if (ErrorLoading != null)
+                    {
+                        ErrorLoading(null, null);
+                    }
+                    return;
+                }
                 VineFeed.Clear();
                 for (int i = 0; i < currentVineTimeline.records.Count; i++)
                 {
@@ -224,7 +246,18 @@ namespace Calsania.WinRT.ViewModels
 
             if (VineFeed != null)
             {
-                currentVineTimeline = await App.vineClient.GetTimeline(-1, -1, "", false, true, false, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                try
+                {
+                    currentVineTimeline = await App.vineClient.GetTimeline(-1, -1, "", false, true, false, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                }
+                catch
+                {
+                    if (ErrorLoading != null)
+                    {
+                        ErrorLoading(null, null);
+                    }
+                    return;
+                }
                 VineFeed.Clear();
                 for (int i = 0; i < currentVineTimeline.records.Count; i++)
                 {
@@ -292,7 +325,18 @@ namespace Calsania.WinRT.ViewModels
 
             if (VineFeed != null)
             {
-                currentVineTimeline = await App.vineClient.GetTimeline(-1, -1, "", false, false, true, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                try
+                {
+                    currentVineTimeline = await App.vineClient.GetTimeline(-1, -1, "", false, false, true, false, true, (int) currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                }
+                catch
+                {
+                    if (ErrorLoading != null)
+                    {
+                        ErrorLoading(null, null);
+                    }
+                    return;
+                }
                 VineFeed.Clear();
                 for (int i = 0; i < currentVineTimeline.records.Count; i++)
                 {

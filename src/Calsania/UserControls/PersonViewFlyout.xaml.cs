@@ -63,7 +63,14 @@ namespace Calsania.WinRT.UserControls
             };
             menuitemSpam.Click += async (sender1, e1) =>
             {
-                await App.vineClient.ReportUser(user.userId);
+                try
+                {
+                    await App.vineClient.ReportUser(user.userId);
+                }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine("Error: {0}", ex.Message);
+                }
             };
             menu.Items.Add(menuitemSpam);
 

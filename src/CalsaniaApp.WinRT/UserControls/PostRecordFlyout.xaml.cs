@@ -46,9 +46,19 @@ namespace Calsania.WinRT.UserControls
                 Windows.Graphics.Display.DisplayInformation.AutoRotationPreferences =
 DisplayOrientations.Portrait;
                 vidCapture = new MediaCapture();
-                await vidCapture.InitializeAsync();
-                previewCapture.Source = vidCapture;
-                await vidCapture.StartPreviewAsync();
+                try
+                {
+                    await vidCapture.InitializeAsync();
+                    previewCapture.Source = vidCapture;
+                    await vidCapture.StartPreviewAsync();
+                }
+                catch
+                {
+                    hasCam = false;
+                    recordPanel.Visibility = Visibility.Collapsed;
+                    MessageBox.Show("The camera could not be started.  Please use the upload button to select a video.");
+                    return;
+                }
                 this.Unloaded += StopCapture;
             }
             else

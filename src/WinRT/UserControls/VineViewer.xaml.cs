@@ -232,8 +232,10 @@ namespace Calsania.WinRT.UserControls
                 }
                 else
                 {
-                    EventHandler fbCloseFunction = (async (s, a) =>
+                    EventHandler fbCloseFunction = null;
+                    fbCloseFunction = (async (s, a) =>
                     {
+                        App.vineClient.FinishedFbookAuth -= fbCloseFunction;
                         //Now share the post
                         App.vineClient.UpdateCurrentLocalUser();   //update the facebook/twitter connected flags
                         await App.vineClient.SharePost(data.postId, data.description, true);

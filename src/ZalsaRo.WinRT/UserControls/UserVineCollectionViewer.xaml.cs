@@ -81,11 +81,11 @@ namespace Calsania.WinRT.UserControls
             {
                 vineTimelineList.Loaded += (sender1, e1) =>
                 {
-                    HideInfoGrid(vineTimelineList, !(bool)e.NewValue);
+                    HideInfoGrid(vineTimelineList, (bool)e.NewValue);
                 };
             }
             else
-                HideInfoGrid(vineTimelineList, !(bool)e.NewValue);
+                HideInfoGrid(vineTimelineList, (bool)e.NewValue);
         }
 
         private static void HideInfoGrid(FrameworkElement root, bool visibility)

@@ -64,10 +64,10 @@ namespace Calsania.WinRT.API
 				}
 
 				if (isRising)
-					url = "timelines/channels/-1/rising";
+					url = "timelines/channels/-1/rising" + url.Substring(url.IndexOf('?'));
 
 				else if (tag != "")
-					url = "timelines/tags/" + tag;
+					url = "timelines/tags/" + tag + url.Substring(url.IndexOf('?'));
 
                 result = await CreateHttpClient().GetAsync(url);
 
@@ -85,7 +85,7 @@ namespace Calsania.WinRT.API
 			var busy = BusyIndicator.Start(false, "");
             try
             {
-			    await EasyGetPostOrDelete(AUTH_VINE_PATH);
+			    await EasyGetPostOrDelete(AUTH_VINE_PATH, false, true);
             }
             catch { }
 
@@ -101,7 +101,7 @@ namespace Calsania.WinRT.API
 
 		public async Task DeleteVine(long id)
 		{
-			await EasyGetPostOrDelete($"posts/{id}", isDelete: true);
+			await EasyGetPostOrDelete($"posts/{id}", isPost: false, isDelete: true);
 		}
 
 		public async Task<Comments> GetComments(long id, int page = -1, long? anchor = -1, int size = 20)
@@ -184,12 +184,12 @@ namespace Calsania.WinRT.API
 
 		public async Task<UserSearch> SearchUser(string query, int page = -1, long? anchor = null, int size = 20)
 		{
-			return await EasyDownloadJsonFromPath<UserSearch>($"users/search/{query}");
+			return await EasyDownloadJsonFromPath<UserSearch>($"users/search/{Uri.EscapeDataString(query)}");
 		}
 
 		public async Task<TagSearch> SearchTag(string query, int page = -1, long? anchor = null, int size = 20)
 		{
-            return await EasyDownloadJsonFromPath<TagSearch>($"tags/search/{query}");
+            return await EasyDownloadJsonFromPath<TagSearch>($"tags/search/{Uri.EscapeDataString(query)}");
         }
 
 		private async Task EasyGetPostOrDelete(string url, bool isPost = true, bool isDelete = false)

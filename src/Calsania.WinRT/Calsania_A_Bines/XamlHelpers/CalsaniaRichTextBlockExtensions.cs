@@ -36,7 +36,7 @@ namespace Calsania.WinRT.Helpers
                     if (entity.range[0] != 0)
                     {
                         splitStart = content.Substring32(0, entity.range[0] + rangeOffset);
-                        middleContent = middleContent.Replace(splitStart, "");
+                        middleContent = middleContent.Substring(splitStart.Length);
                     }
 
                     // Take out second half of content string and if we aren't trying to sub content that doesn't exist
@@ -48,7 +48,7 @@ namespace Calsania.WinRT.Helpers
                     if (lengthLeftToSplit != 0)
                     {
                         splitEnd = content.Substring(splitStartIndex, lengthLeftToSplit);
-                        middleContent = middleContent.Replace(splitEnd, "");
+                        middleContent = middleContent.Substring(0, middleContent.Length - splitEnd.Length);
                     }
 
                     // For tags in hashtags we need to add 2 to range offset

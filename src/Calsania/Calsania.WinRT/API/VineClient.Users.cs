@@ -102,7 +102,15 @@ namespace Calsania.WinRT.API
         /// </summary>
         private async void SendReset(Windows.UI.Popups.IUICommand command)
         {
-            await EasyGetPostOrDelete(USERS_RESET_PATH + WebUtility.UrlEncode(command.Id as string));
+            try
+            {
+                await EasyGetPostOrDelete(USERS_RESET_PATH + WebUtility.UrlEncode(command.Id as string));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, "Reset Password");
+                return;
+            }
             var dialog = new Windows.UI.Popups.MessageDialog("A link to reset your password was sent to your email.");
             await dialog.ShowAsync();
         }

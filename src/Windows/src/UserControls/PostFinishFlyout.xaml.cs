@@ -50,7 +50,7 @@ namespace Calsania.WinRT.UserControls
 
         private async void previewVideo_CurrentStateChanged(object sender, RoutedEventArgs e)
         {
-            if ((sender as MediaElement).CurrentState == MediaElementState.Playing && !isUploading)
+            if (((sender as MediaElement).CurrentState == MediaElementState.Playing || autoPost) && !isUploading && urls.Key == null)
             {
                 isUploading = true;
                 try
@@ -59,8 +59,11 @@ namespace Calsania.WinRT.UserControls
                 }
                 catch
                 {
+                    if (autoPost)
+                        busy.Close();
                     Close();
-                    throw;
+                    MessageBox.Show("There was a problem uploading this vine.  Try again.");
+                    return;
                 }
 
                 isUploading = false;
@@ -86,10 +89,11 @@ namespace Calsania.WinRT.UserControls
         private void Button_Click(object sender, RoutedEventArgs e)
         {
             IsUIEnable(false);
-            if (isUploading)
+            if (isUploading || urls.Key == null)
             {
                 autoPost = true;
                 busy.UpdateBusyStatus("Waiting for upload...");
+                previewVideo_CurrentStateChanged(previewVideo, null);
             }
             else
                 Post();
