@@ -39,7 +39,7 @@ namespace Calsania.WinRT.UserControls
 
         public PullToRefreshListView()
         {
-            Application.LoadComponent(this, new Uri("ms-appx:///CalsaniaWinRT/CalsaniaWinRT/UserControls/PullToRefreshListView.xaml"));
+            Application.LoadComponent(this, new Uri("ms-appx:///UserControls/PullToRefreshListView.xaml"));
             TheListView = (ListView)FindName("TheListView");
             PullToRefreshGrid = (Grid)FindName("PullToRefreshGrid");
             RefreshArrow = (Image)FindName("RefreshArrow");
