@@ -50,7 +50,7 @@ namespace Calsania.WinRT.UserControls
                 };
                 long postId = (this.DataContext as CommentModel).postId;
                 long commentId = await App.vineClient.PostComment(postId, comment);
-                var record = new Record3()
+                var record = new CommentRecord()
                 {
                     commentId = commentId,
                     comment = text,

@@ -71,7 +71,7 @@ namespace Calsania.WinRT.ViewModels
             
         }
 
-        private List<RichComment> ToRichComments(List<Record3> comments)
+        private List<RichComment> ToRichComments(List<CommentRecord> comments)
         {
             List<RichComment> TempRichComments = new List<RichComment>();
             for (int i = 0; i < comments.Count; i++)

@@ -7,9 +7,9 @@ namespace Calsania.WinRT.Tests
 {
     public class RichCommentTests
     {
-        static Record3 Comment(params Entity[] entities)
+        static CommentRecord Comment(params Entity[] entities)
         {
-            return new Record3
+            return new CommentRecord
             {
                 commentId = 9,
                 userId = 42,
@@ -42,7 +42,7 @@ namespace Calsania.WinRT.Tests
         public void AlreadyConvertedCommentIsLeftAsIs()
         {
             var mention = new Entity { type = "mention", link = "vine://user-id/42", range = new List<int> { 0, 3, -1 } };
-            Record3 record = Comment(mention);
+            CommentRecord record = Comment(mention);
             record.comment = "bob hey";
 
             RichComment rich = (RichComment)record;

@@ -25,7 +25,7 @@ namespace Calsania.WinRT.API.Models
         public bool privateProfile { get; set; }
     }
 
-    public class Record2
+    public class LikeRecord
     {
         public string username { get; set; }
         public int verified { get; set; }
@@ -56,14 +56,14 @@ namespace Calsania.WinRT.API.Models
     public class Likes
     {
         public int count { get; set; }
-        public List<Record2> records { get; set; }
+        public List<LikeRecord> records { get; set; }
         public int? nextPage { get; set; }
         public long? anchor { get; set; }
         public int? previousPage { get; set; }
         public int size { get; set; }
     }
 
-    public class User2
+    public class RepostUser
     {
         public string username { get; set; }
         public int verified { get; set; }
@@ -102,16 +102,16 @@ namespace Calsania.WinRT.API.Models
         public long repostId { get; set; }
         public long postId { get; set; }
         public long userId { get; set; }
-        public User2 user { get; set; }
+        public RepostUser user { get; set; }
     }
 
-    public class User3
+    public class CommentUser
     {
         [JsonProperty(PropertyName = "private")]
         public bool privateProfile { get; set; }
     }
 
-    public class Record3
+    public class CommentRecord
     {
         public string comment { get; set; }
         public string username { get; set; }
@@ -129,13 +129,13 @@ namespace Calsania.WinRT.API.Models
         public string location { get; set; }
         public long? commentId { get; set; }
         public long? postId { get; set; }
-        public User3 user { get; set; }
+        public CommentUser user { get; set; }
     }
 
     public class Comments
     {
         public int count { get; set; }
-        public List<Record3> records { get; set; }
+        public List<CommentRecord> records { get; set; }
         public int? nextPage { get; set; }
         public long? anchor { get; set; }
         public int? previousPage { get; set; }
@@ -416,7 +416,7 @@ namespace Calsania.WinRT.API.Models
         public List<Entity> entities { get; set; }
         public string timeSince { get { return Helpers.FormatExtensions.ToLongTime(DateTime.UtcNow - createdAt).ToUpper(); } }
         public DateTime createdAt { get; set; }
-        public static explicit operator RichComment(Record3 c)
+        public static explicit operator RichComment(CommentRecord c)
         {
             var found = c.entities.Count > 0 && c.entities[0].range.Count > 2;
             if (!found)
