@@ -22,7 +22,7 @@ namespace Calsania.WinRT
     public sealed partial class App : Application
     {
         static VineClient _vineClient;
-        static VineModel _spVM;
+        static VineModel _mainViewModel;
 
         public App()
         {
@@ -39,8 +39,8 @@ namespace Calsania.WinRT
                 }
                 else
                 {
-                    var msgbx = new MessageDialog(e.Message, "Error");
-                    await msgbx.ShowAsync();
+                    var dialog = new MessageDialog(e.Message, "Error");
+                    await dialog.ShowAsync();
                 }
             };
         }
@@ -66,16 +66,16 @@ namespace Calsania.WinRT
         {
             get
             {
-                if (_spVM == null)
+                if (_mainViewModel == null)
                 {
-                    _spVM = new VineModel();
+                    _mainViewModel = new VineModel();
                 }
 
-                return _spVM;
+                return _mainViewModel;
             }
             set
             {
-                _spVM = value;
+                _mainViewModel = value;
             }
         }
 
@@ -93,8 +93,8 @@ namespace Calsania.WinRT
             }
 
 
-            var a = SettingsPane.GetForCurrentView();
-            a.CommandsRequested += (_, ee) => ee.Request.ApplicationCommands.Add(new SettingsCommand("P", "Privacy Policy",
+            var settingsPane = SettingsPane.GetForCurrentView();
+            settingsPane.CommandsRequested += (_, ee) => ee.Request.ApplicationCommands.Add(new SettingsCommand("P", "Privacy Policy",
                 async __ => await Windows.System.Launcher.LaunchUriAsync(new Uri("http://app-site.example/home/privacy"))));
 
             var rootFrame = Window.Current.Content as Frame;
@@ -149,8 +149,8 @@ namespace Calsania.WinRT
                   
                 }
 
-                var actSp = ((Window.Current.Content as Frame) != null) ? ((Frame)Window.Current.Content).Content as StartPage : Window.Current.Content as StartPage;
-                actSp.AutoPlayOnLoad = actSp.AlreadyLoaded;
+                var activePage = ((Window.Current.Content as Frame) != null) ? ((Frame)Window.Current.Content).Content as StartPage : Window.Current.Content as StartPage;
+                activePage.AutoPlayOnLoad = activePage.AlreadyLoaded;
 
                 bool runNav = false;
                 long id = -1;
@@ -189,9 +189,9 @@ namespace Calsania.WinRT
 
                 if (runNav)
                 {
-                    bool val = long.TryParse(secondArg, out id);
+                    bool isId = long.TryParse(secondArg, out id);
 
-                    if (id > 0 && val)
+                    if (id > 0 && isId)
                     {
                         switch (hostName)
                         {

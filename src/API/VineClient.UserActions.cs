@@ -19,9 +19,9 @@ namespace Calsania.WinRT.API
             {
                 using (var http = CreateHttpClient())
                 {
-                    var request = await http.GetAsync(string.Format(USERS_PENDING_NOTIFICATIONS_PATH, CurrentVineUser.userId));
-                    var response = await request.Content.ReadAsStringAsync();
-                    var responseObj = await JsonConvert.DeserializeObjectAsync<PendingNotificationResponse>(response);
+                    var response = await http.GetAsync(string.Format(USERS_PENDING_NOTIFICATIONS_PATH, CurrentVineUser.userId));
+                    var json = await response.Content.ReadAsStringAsync();
+                    var responseObj = await JsonConvert.DeserializeObjectAsync<PendingNotificationResponse>(json);
                     if (responseObj.success)
                         return responseObj.data.Value;
                     else
@@ -43,9 +43,9 @@ namespace Calsania.WinRT.API
                     url += string.Format("?page={0}&size={1}&anchor={2}", page, size, anchor);
                 using (var http = CreateHttpClient())
                 {
-                    var request = await http.GetAsync(url);
-                    var response = await request.Content.ReadAsStringAsync();
-                    var responseObj = await JsonConvert.DeserializeObjectAsync<UsersResponse>(response);
+                    var response = await http.GetAsync(url);
+                    var json = await response.Content.ReadAsStringAsync();
+                    var responseObj = await JsonConvert.DeserializeObjectAsync<UsersResponse>(json);
 
                     if (responseObj.success)
                         return responseObj.data;
@@ -66,9 +66,9 @@ namespace Calsania.WinRT.API
                     url += string.Format("?page={0}&size={1}&anchor={2}", page, size, anchor);
                 using (var http = CreateHttpClient())
                 {
-                    var request = await http.GetAsync(url);
-                    var response = await request.Content.ReadAsStringAsync();
-                    var responseObj = await JsonConvert.DeserializeObjectAsync<UsersResponse>(response);
+                    var response = await http.GetAsync(url);
+                    var json = await response.Content.ReadAsStringAsync();
+                    var responseObj = await JsonConvert.DeserializeObjectAsync<UsersResponse>(json);
 
                     if (responseObj.success)
                         return responseObj.data;
@@ -117,9 +117,9 @@ namespace Calsania.WinRT.API
                     url += "?ia=true";
                 using (var http = CreateHttpClient())
                 {
-                    var request = await http.GetAsync(url);
-                    var response = await request.Content.ReadAsStringAsync();
-                    var responseObj = await JsonConvert.DeserializeObjectAsync<NotificationResponse>(response);
+                    var response = await http.GetAsync(url);
+                    var json = await response.Content.ReadAsStringAsync();
+                    var responseObj = await JsonConvert.DeserializeObjectAsync<NotificationResponse>(json);
 
                     if (responseObj.success)
                         return responseObj.data;
@@ -137,9 +137,9 @@ namespace Calsania.WinRT.API
         {
             using (var http = CreateHttpClient())
             {
-                var request = await http.PutAsync(UPLOAD_AVATAR_PATH, CreateStreamContent(stream, "image/jpeg"));
-                if (request.Headers.Contains("X-Upload-Key"))
-                    return request.Headers.GetValues("X-Upload-Key").First();
+                var response = await http.PutAsync(UPLOAD_AVATAR_PATH, CreateStreamContent(stream, "image/jpeg"));
+                if (response.Headers.Contains("X-Upload-Key"))
+                    return response.Headers.GetValues("X-Upload-Key").First();
                 else
                     throw new Exception("Failed to upload avatar picture.");
             }

@@ -19,8 +19,8 @@ namespace Calsania.WinRT.Helpers
             richTextBlock.Blocks.Clear();
 
             int rangeOffset = 0;
-            string randString = "CALSANIA_WRAP" + DateTime.Now.DayOfYear;
-            Regex urlPattern = new Regex(randString + "(.*?)" + randString, RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            string wrapMarker = "CALSANIA_WRAP" + DateTime.Now.DayOfYear;
+            Regex urlPattern = new Regex(wrapMarker + "(.*?)" + wrapMarker, RegexOptions.IgnoreCase | RegexOptions.Multiline);
 
             if (entities != null && entities.Count > 0)
             {
@@ -62,9 +62,9 @@ namespace Calsania.WinRT.Helpers
                     {
                         middleContent = entity.link + "|" + middleContent;
                     }
-                    content = splitStart + randString + middleContent + randString + splitEnd;
+                    content = splitStart + wrapMarker + middleContent + wrapMarker + splitEnd;
 
-                    rangeOffset = rangeOffset + (randString.Length * 2) + entity.link.Length + 1 + bitsToAdd;
+                    rangeOffset = rangeOffset + (wrapMarker.Length * 2) + entity.link.Length + 1 + bitsToAdd;
                 }
             }
 
@@ -107,21 +107,21 @@ namespace Calsania.WinRT.Helpers
 
                 try
                 {
-                    entityString = entityString.Replace(randString, "");
+                    entityString = entityString.Replace(wrapMarker, "");
 
                     var splitString = entityString.Split('|');
                     var url = splitString[0];
                     var remove = url + "|";
 
-                    bool aBinesTag = splitString.Count() > 2 && splitString[1] == "B";
-                    if (aBinesTag)
+                    bool bold = splitString.Count() > 2 && splitString[1] == "B";
+                    if (bold)
                     {
                         remove = remove + "B|";
                     }
                     entityString = entityString.Replace(remove, "");
 
                     // Add the URI formatted link
-                    richTextBlock.AppendLink(entityString, aBinesTag, new Uri(url));
+                    richTextBlock.AppendLink(entityString, bold, new Uri(url));
                 }
                 catch
                 {

@@ -77,7 +77,7 @@ namespace Calsania.WinRT.UserControls
             }
         }
 
-        private void SettingsFlyout_Loaded(object sender, RoutedEventArgs e)
+        private void CommentFlyout_Loaded(object sender, RoutedEventArgs e)
         {
             if (this.focus)
             {

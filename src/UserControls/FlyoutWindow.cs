@@ -47,18 +47,18 @@ namespace Calsania.WinRT.UserControls
         protected override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            Button eventSource = base.GetTemplateChild("PART_BackButton") as Button;
-            if (eventSource != null)
+            Button backButton = base.GetTemplateChild("PART_BackButton") as Button;
+            if (backButton != null)
             {
-                eventSource.Click += this.BackButtonClick;
+                backButton.Click += this.BackButtonClick;
             }
-            Button button2 = base.GetTemplateChild("PART_OptionButton") as Button;
-            if (button2 != null)
+            Button optionButton = base.GetTemplateChild("PART_OptionButton") as Button;
+            if (optionButton != null)
             {
-                button2.Click += this.OptionButtonClick;
+                optionButton.Click += this.OptionButtonClick;
             }
-            ScrollViewer s = base.GetTemplateChild("ScrollViewer") as ScrollViewer;
-            s.Transitions = new TransitionCollection { 
+            ScrollViewer scrollViewer = base.GetTemplateChild("ScrollViewer") as ScrollViewer;
+            scrollViewer.Transitions = new TransitionCollection { 
                 new EntranceThemeTransition { FromHorizontalOffset=100 }
             };
         }

@@ -30,7 +30,7 @@ namespace Calsania.WinRT.UserControls
             }
         }
 
-        private void SettingsFlyout_Loaded(object sender, RoutedEventArgs e)
+        private void PeopleViewFlyout_Loaded(object sender, RoutedEventArgs e)
         {
 
         }

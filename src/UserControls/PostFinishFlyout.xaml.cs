@@ -111,10 +111,10 @@ namespace Calsania.WinRT.UserControls
             busy.UpdateBusyStatus("Posting to Vine...");
             try
             {
-                long permalink = await App.vineClient.PublishAsync(descriptionText.Text, urls.Key, urls.Value,
+                long postId = await App.vineClient.PublishAsync(descriptionText.Text, urls.Key, urls.Value,
                 (facebookSwitch.IsOn) ? (bool?)true : null, (twitterSwitch.IsOn) ? (bool?)true : null);
                 HelperEvents.CloseAllFlyouts();
-                EasyTracker.GetTracker().SendEvent("Post", "New", permalink.ToString(), 0);
+                EasyTracker.GetTracker().SendEvent("Post", "New", postId.ToString(), 0);
             }
             catch
             {

@@ -32,7 +32,7 @@ namespace Calsania.WinRT.UserControls
         }
 
         private MediaCapture vidCapture;
-        private StorageFile videoStream;
+        private StorageFile videoFile;
         private IRandomAccessStream thumbnailStream;
         private Windows.UI.Xaml.DispatcherTimer timer;
         private bool stopped = true;
@@ -40,8 +40,8 @@ namespace Calsania.WinRT.UserControls
         private bool hasCam = true;
         async private void FlyoutWindow_Loaded(object sender, RoutedEventArgs e)
         {
-            var videocap = await Windows.Devices.Enumeration.DeviceInformation.FindAllAsync(Windows.Devices.Enumeration.DeviceClass.VideoCapture);
-            if (videocap.Count >= 1)
+            var cameras = await Windows.Devices.Enumeration.DeviceInformation.FindAllAsync(Windows.Devices.Enumeration.DeviceClass.VideoCapture);
+            if (cameras.Count >= 1)
             {
                 Windows.Graphics.Display.DisplayInformation.AutoRotationPreferences =
 DisplayOrientations.Portrait;
@@ -94,7 +94,7 @@ DisplayOrientations.Portrait;
                     timer = new Windows.UI.Xaml.DispatcherTimer();
                     timer.Tick += timer_Tick;
                     timer.Interval = TimeSpan.FromSeconds(0.1);
-                    videoStream = await Windows.Storage.ApplicationData.Current.TemporaryFolder.CreateFileAsync(Guid.NewGuid().ToString()+".mp4");
+                    videoFile = await Windows.Storage.ApplicationData.Current.TemporaryFolder.CreateFileAsync(Guid.NewGuid().ToString()+".mp4");
 
                     if (thumbnailStream == null)
                     {
@@ -109,7 +109,7 @@ DisplayOrientations.Portrait;
                     profile.Video.Width = 480;
                     profile.Video.Height = 480;
                     profile.Video.Bitrate = 800000;
-                    await vidCapture.StartRecordToStorageFileAsync(profile, videoStream);
+                    await vidCapture.StartRecordToStorageFileAsync(profile, videoFile);
                     timer.Start();
                     lastStarted = DateTime.Now;
                 }
@@ -119,10 +119,10 @@ DisplayOrientations.Portrait;
         DateTime lastPressed = DateTime.Now;
         DateTime lastStarted = DateTime.Now;
         double seconds = 0;
-        double secondsPRev = 0;
+        double previousSeconds = 0;
         private void timer_Tick(object sender, object e)
         {
-            seconds = (DateTime.Now - lastStarted).TotalSeconds + secondsPRev;
+            seconds = (DateTime.Now - lastStarted).TotalSeconds + previousSeconds;
             currentClipSeconds = (DateTime.Now - lastStarted).TotalSeconds;
             if (seconds >= 2)
             {
@@ -144,7 +144,7 @@ DisplayOrientations.Portrait;
             {
                 if (!this.stopped)
                 {
-                    secondsPRev = seconds;
+                    previousSeconds = seconds;
                     if (currentClipSeconds < 0.1)
                     {
                         stopOn = true;
@@ -157,7 +157,7 @@ DisplayOrientations.Portrait;
                         timer.Stop();
                         await vidCapture.StopRecordAsync();
                         stopped = true;
-                        this.videoClips.Add(videoStream);
+                        this.videoClips.Add(videoFile);
                     }
                 }
             }
@@ -202,7 +202,7 @@ DisplayOrientations.Portrait;
                 if (this.videoClips.Count > 1)
                 { 
                     EasyTracker.GetTracker().SendEvent("Post", "Render", "Quicktell", 0);
-                    var x = Common.BusyIndicator.Start(false, "Rendering clips... (Powered by Quicktell)");
+                    var busy = Common.BusyIndicator.Start(false, "Rendering clips... (Powered by Quicktell)");
                     string clips = "";
                     foreach (var clip in this.videoClips)
                     {
@@ -227,19 +227,19 @@ DisplayOrientations.Portrait;
                             {
                                 await handStream.CopyToAsync(outstream);
                             }
-                            x.Close();
-                            var ccc = await saveFile.OpenReadAsync();
-                            var thm = new PostFinishFlyout(ccc, this.thumbnailStream);
-                            thm.Show();
+                            busy.Close();
+                            var video = await saveFile.OpenReadAsync();
+                            var finishFlyout = new PostFinishFlyout(video, this.thumbnailStream);
+                            finishFlyout.Show();
                         }
                     }
                 }
                 else
                 {
                     EasyTracker.GetTracker().SendEvent("Post", "Render", "OneClip", 0);
-                    var ccc = await this.videoClips.First().OpenReadAsync();
-                    var thm = new PostFinishFlyout(ccc, this.thumbnailStream);
-                    thm.Show();
+                    var video = await this.videoClips.First().OpenReadAsync();
+                    var finishFlyout = new PostFinishFlyout(video, this.thumbnailStream);
+                    finishFlyout.Show();
                 }
             }
             catch

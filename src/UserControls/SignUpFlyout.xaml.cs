@@ -22,15 +22,15 @@ namespace Calsania.WinRT.UserControls
         {
             var tcs = new TaskCompletionSource<string[]>();
 
-            var logFlyout = new SignUpFlyout();
+            var flyout = new SignUpFlyout();
 
-            logFlyout.twtSignUp.Visibility = Visibility.Visible;
-            logFlyout.eSignUp.Visibility = Visibility.Collapsed;
-            logFlyout.nameTextBox.Text = username;
-            logFlyout.Show();
-            logFlyout.SignUpComplete += (s, e) =>
+            flyout.twtSignUp.Visibility = Visibility.Visible;
+            flyout.eSignUp.Visibility = Visibility.Collapsed;
+            flyout.nameTextBox.Text = username;
+            flyout.Show();
+            flyout.SignUpComplete += (s, e) =>
             {
-                logFlyout.Close();
+                flyout.Close();
                 tcs.SetResult((string[])s);
             };
 
@@ -41,12 +41,12 @@ namespace Calsania.WinRT.UserControls
         {
             var tcs = new TaskCompletionSource<bool>();
 
-            var logFlyout = new SignUpFlyout();
+            var flyout = new SignUpFlyout();
 
-            logFlyout.Show();
-            logFlyout.SignUpComplete += (s, e) =>
+            flyout.Show();
+            flyout.SignUpComplete += (s, e) =>
             {
-                logFlyout.Close();
+                flyout.Close();
                 if (s is bool)
                 {
                     tcs.SetResult((bool)s);
@@ -125,20 +125,20 @@ namespace Calsania.WinRT.UserControls
                 return;
             }
 
-            var bi = BusyIndicator.Start(false, "");
+            var busy = BusyIndicator.Start(false, "");
 
             try
             {
                 App.vineClient.CurrentVineUser = await App.vineClient.RegisterUser(s[0], s[1], s[2], s[3]);
                 App.vineClient.VineAuthState = AuthenticationState.Authenticated;
                 App.vineClient.UpdateCurrentLocalUser();
-                bi.Close();
+                busy.Close();
                 HelperEvents.CloseAllFlyouts();
                 this.SignUpComplete(true, null);
             }
             catch
             {
-                bi.Close();
+                busy.Close();
                 throw;
             }
         }

@@ -104,8 +104,8 @@ namespace Calsania.WinRT.UserControls
             {
                 if (textbox.Text.Length < 3 || textbox.Text.Length > 32)
                 {
-                    var md = new Windows.UI.Popups.MessageDialog("Usernames must be between 3 and 32 characters.");
-                    await md.ShowAsync();
+                    var dialog = new Windows.UI.Popups.MessageDialog("Usernames must be between 3 and 32 characters.");
+                    await dialog.ShowAsync();
                     textbox.Text = vM.User.username;
                 }
                 try
@@ -137,7 +137,7 @@ namespace Calsania.WinRT.UserControls
                 }
             }
         }
-        private async void loactionTextBox_LostFocus(object sender, RoutedEventArgs e)
+        private async void locationTextBox_LostFocus(object sender, RoutedEventArgs e)
         {
             var textbox = sender as Windows.UI.Xaml.Controls.TextBox;
             if (textbox.Text != vM.User.location)

@@ -46,23 +46,23 @@ namespace Calsania.WinRT.UserControls
 
         public void vineTimelineList_ItemClick(object sender, ItemClickEventArgs e)
         {
-            VineRecord r = e.ClickedItem as VineRecord;
-            FrameworkElement ListViewItem = ContainerFromItem(r) as FrameworkElement;
-            MediaElement MediaPlayer = ListViewItem.FindVisualChild("vineVideoElement") as MediaElement;
+            VineRecord vine = e.ClickedItem as VineRecord;
+            FrameworkElement listViewItem = ContainerFromItem(vine) as FrameworkElement;
+            MediaElement mediaPlayer = listViewItem.FindVisualChild("vineVideoElement") as MediaElement;
 
-            if(r.explicitContent)
+            if(vine.explicitContent)
             {
-                r.explicitContent = false;
+                vine.explicitContent = false;
             }
 
-            if (MediaPlayer.CurrentState != MediaElementState.Playing)
+            if (mediaPlayer.CurrentState != MediaElementState.Playing)
             {
-                MediaPlayer.Play();
+                mediaPlayer.Play();
             }
             else
             {
-                MediaPlayer.Pause();
-                MediaPlayer.AutoPlay = false;
+                mediaPlayer.Pause();
+                mediaPlayer.AutoPlay = false;
             }
         }
 

@@ -102,7 +102,7 @@ namespace Calsania.WinRT.UserControls
         private async void revineButton_Click(object sender, RoutedEventArgs e)
         {
             var data = (sender as Button).Tag as VineRecord;
-            var saveOriginalCount = data.myRepostId;
+            var originalRepostId = data.myRepostId;
 
             try
             {
@@ -111,12 +111,12 @@ namespace Calsania.WinRT.UserControls
                 else
                     { data.myRepostId = 0; } //assume success and go from that
 
-                var newValue = await App.vineClient.PostRepost(data.postId, saveOriginalCount);
+                var newValue = await App.vineClient.PostRepost(data.postId, originalRepostId);
                 data.myRepostId = newValue;
             }
             catch
             {
-                data.myRepostId = saveOriginalCount; //restore the revine state if the call failed
+                data.myRepostId = originalRepostId; //restore the revine state if the call failed
             }
         }
        
@@ -276,7 +276,7 @@ namespace Calsania.WinRT.UserControls
             downloadVideo.Text = "Download this video";
             downloadVideo.Click += (async (s1, e1) =>
                 {
-                    BusyIndicator b1 = BusyIndicator.Start(false, "");
+                    BusyIndicator busy = BusyIndicator.Start(false, "");
                     
                     FileSavePicker vidPicker = new FileSavePicker();
                     vidPicker.FileTypeChoices.Add(".mp4 Video", new List<string>() { ".mp4" });
@@ -289,12 +289,12 @@ namespace Calsania.WinRT.UserControls
                         StorageFile file = await vidPicker.PickSaveFileAsync();
                         if (file != null)
                         {
-                            b1.UpdateBusyStatus("Downloading...");
+                            busy.UpdateBusyStatus("Downloading...");
                             using (HttpClient client = App.vineClient.CreateHttpClient())
                             {
                                 using (Stream webStream = await client.GetStreamAsync(data.videoUrl))
                                 {
-                                    b1.UpdateBusyStatus("Saving...");
+                                    busy.UpdateBusyStatus("Saving...");
                                     if (webStream == null)
                                         { throw new Exception(); }
                                     using (Stream fileStream = await file.OpenStreamForWriteAsync())
@@ -311,7 +311,7 @@ namespace Calsania.WinRT.UserControls
                         MessageBox.Show("Something happened downloading and saving the file.  Try again.", "Download Failed");
                     }                    
  
-                    b1.Close();
+                    busy.Close();
                 });
             flyoutItems.Items.Add(downloadVideo);
 
@@ -338,8 +338,8 @@ namespace Calsania.WinRT.UserControls
                 reportVine.Click += (async (s1, e1) =>
                     {
                         //check if they don't really mean it
-                        MessageBoxResult result1 = await MessageBox.ShowAsync("Are you sure you want to report this post?", "Report", MessageBoxButton.OKCancel);
-                        if (result1 == MessageBoxResult.OK)
+                        MessageBoxResult answer = await MessageBox.ShowAsync("Are you sure you want to report this post?", "Report", MessageBoxButton.OKCancel);
+                        if (answer == MessageBoxResult.OK)
                         {
                             //Report the post
                             await App.vineClient.ReportPost(data.postId);

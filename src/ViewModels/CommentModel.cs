@@ -31,10 +31,10 @@ namespace Calsania.WinRT.ViewModels
                 this.currentComments = tempComments;
 
                 RichComments.Clear();
-                List<RichComment> TempRichComments = ToRichComments(this.currentComments.records);
-                for (int i = 0; i < TempRichComments.Count; i++)
+                List<RichComment> richComments = ToRichComments(this.currentComments.records);
+                for (int i = 0; i < richComments.Count; i++)
                 {
-                    RichComments.Add(TempRichComments[i]);
+                    RichComments.Add(richComments[i]);
                 }
             }
             else
@@ -52,17 +52,17 @@ namespace Calsania.WinRT.ViewModels
 
                         this.currentComments = tempComments;
 
-                        List<RichComment> TempRichComments = ToRichComments(this.currentComments.records);
-                        for (int i = 0; i < TempRichComments.Count; i++)
+                        List<RichComment> richComments = ToRichComments(this.currentComments.records);
+                        for (int i = 0; i < richComments.Count; i++)
                         {
-                            RichComments.Add(TempRichComments[i]);
+                            RichComments.Add(richComments[i]);
                         }
 
                         IsLoading = false;
 
                         return new LoadMoreItemsResult
                         {
-                            Count = (uint)TempRichComments.Count
+                            Count = (uint)richComments.Count
                         };
                     };
                     return loadMore().AsAsyncOperation<LoadMoreItemsResult>();
@@ -73,13 +73,13 @@ namespace Calsania.WinRT.ViewModels
 
         private List<RichComment> ToRichComments(List<CommentRecord> comments)
         {
-            List<RichComment> TempRichComments = new List<RichComment>();
+            List<RichComment> richComments = new List<RichComment>();
             for (int i = 0; i < comments.Count; i++)
             {
-                TempRichComments.Add((RichComment)comments[i]);
+                richComments.Add((RichComment)comments[i]);
             }
 
-            return TempRichComments;
+            return richComments;
         }
     }
 }

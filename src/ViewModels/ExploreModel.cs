@@ -19,10 +19,10 @@ namespace Calsania.WinRT.ViewModels
         public event EventHandler ErrorLoading, VinesLoaded;
 
         private IncrementalObservableCollection<VineRecord> _vineFeed;
-        private VineTimeline _graphVineTimeline;
-        private string _navBarTitle;
-        private SolidColorBrush _navBarColor;
-        private SolidColorBrush _navBarTitleColor;
+        private VineTimeline _currentVineTimeline;
+        private string _headerTitle;
+        private SolidColorBrush _headerBackgroundBrush;
+        private SolidColorBrush _headerForegroundBrush;
 
         #region Properties
 
@@ -37,38 +37,38 @@ namespace Calsania.WinRT.ViewModels
         }
         public VineTimeline currentVineTimeline
         {
-            get { return _graphVineTimeline; }
+            get { return _currentVineTimeline; }
             set
             {
-                _graphVineTimeline = value;
-                NotifyPropertyChanged("GraphVineTimeline");
+                _currentVineTimeline = value;
+                NotifyPropertyChanged("currentVineTimeline");
             }
         }
 
         public string HeaderTitle
         {
-            get { return _navBarTitle; }
+            get { return _headerTitle; }
             set
             {
-                _navBarTitle = value;
+                _headerTitle = value;
                 NotifyPropertyChanged("HeaderTitle");
             }
         }
         public SolidColorBrush HeaderBackgroundBrush
         {
-            get { return _navBarColor; }
+            get { return _headerBackgroundBrush; }
             set
             {
-                _navBarColor = value;
+                _headerBackgroundBrush = value;
                 NotifyPropertyChanged("HeaderBackgroundBrush");
             }
         }
         public SolidColorBrush HeaderForegroundBrush
         {
-            get { return _navBarTitleColor; }
+            get { return _headerForegroundBrush; }
             set
             {
-                _navBarTitleColor = value;
+                _headerForegroundBrush = value;
                 NotifyPropertyChanged("HeaderForegroundBrush");
             }
         }

@@ -8,11 +8,11 @@ namespace Calsania.WinRT.ViewModels
 {
     public class PeopleModel : BaseModel
     {
-        public PeopleModel(long postId, UsersViewerType userViewerModel)
+        public PeopleModel(long postId, UsersViewerType viewerType)
         {
             currentUsers = new Users() { nextPage = -1, anchor = -1 };
             this.postId = postId;
-            this.viewerType = userViewerModel;
+            this.viewerType = viewerType;
             this.UserRecords = new IncrementalObservableCollection<UserRecord>(
                 () => currentUsers.nextPage.HasValue,
                 (count) =>
@@ -22,7 +22,7 @@ namespace Calsania.WinRT.ViewModels
                         try
                         {
                             IsLoading = true;
-                            switch (userViewerModel)
+                            switch (viewerType)
                             {
                                 case UsersViewerType.Revines:
                                     currentUsers = await App.vineClient.GetPostReposts(postId, currentUsers.nextPage.Value, currentUsers.anchor, 20);

@@ -35,7 +35,7 @@ namespace Calsania.WinRT.ViewModels
                         try
                         {
                             IsLoading = true;
-                            int? status = currentVineTimeline.nextPage;
+                            int? nextPage = currentVineTimeline.nextPage;
                             currentVineTimeline = await App.vineClient.GetTimeline(id, -1, "", true, false, false, false, true, (int)currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
                             if (VineFeed.Count >= 200) // cap grabbed records at 200
                             {
@@ -49,7 +49,7 @@ namespace Calsania.WinRT.ViewModels
                                 VineFeed.Add(currentVineTimeline.records[i]);
                             }
                             IsLoading = false;
-                            if (status == -1 && status != null && VinesLoaded != null)
+                            if (nextPage == -1 && nextPage != null && VinesLoaded != null)
                                 VinesLoaded(VineFeed.FirstOrDefault(), new EventArgs());
                             return new LoadMoreItemsResult { Count = (uint)currentVineTimeline.records.Count };
                         }
@@ -108,17 +108,17 @@ namespace Calsania.WinRT.ViewModels
             }
         }
 
-        VineTimeline _graphVineTimeline;
+        VineTimeline _currentVineTimeline;
         public VineTimeline currentVineTimeline
         {
             get
             {
-                return _graphVineTimeline;
+                return _currentVineTimeline;
             }
             set
             {
-                _graphVineTimeline = value;
-                NotifyPropertyChanged("GraphVineTimeline");
+                _currentVineTimeline = value;
+                NotifyPropertyChanged("currentVineTimeline");
             }
         }
     }

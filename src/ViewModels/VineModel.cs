@@ -71,17 +71,17 @@ namespace Calsania.WinRT.ViewModels
             }
         }
 
-        private VineTimeline _graphVineTimeline;
+        private VineTimeline _currentVineTimeline;
         /// <summary>
         /// Gets or sets the VineTimeline.
         /// </summary>
         public VineTimeline currentVineTimeline
         {
-            get { return _graphVineTimeline; }
+            get { return _currentVineTimeline; }
             set
             {
-                _graphVineTimeline = value;
-                NotifyPropertyChanged("GraphVineTimeline");
+                _currentVineTimeline = value;
+                NotifyPropertyChanged("currentVineTimeline");
             }
         }
 

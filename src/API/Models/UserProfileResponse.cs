@@ -79,26 +79,26 @@ namespace Calsania.WinRT.API.Models
             }
         }
 
-        private bool _fCon;
+        private bool _facebookConnected;
 
         public bool facebookConnected
         {
-            get { return _fCon; }
+            get { return _facebookConnected; }
             set
             {
-                _fCon = value;
+                _facebookConnected = value;
                 NotifyPropertyChanged("facebookString");
             }
         }
 
-        private bool _tCon;
+        private bool _twitterConnected;
 
         public bool twitterConnected
         {
-            get { return _tCon; }
+            get { return _twitterConnected; }
             set
             {
-                _tCon = value;
+                _twitterConnected = value;
                 NotifyPropertyChanged("twitterString");
             }
         }

@@ -16,10 +16,10 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
 {
     public sealed partial class ContentFlyout : FlyoutWindow
     {
-        public ContentFlyout(UserProfile vM)
+        public ContentFlyout(UserProfile user)
         {
             this.InitializeComponent();
-            this.DataContext = vM;
+            this.DataContext = user;
         }
 
         async void privacyToggle_Toggled(object sender, RoutedEventArgs e)

@@ -25,7 +25,7 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
 
         async void listView_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            var hs = (this.DataContext as ViewModels.RegionModel).Editions;
+            var editions = (this.DataContext as ViewModels.RegionModel).Editions;
             if (e.AddedItems.Count == 0)
                 return;
             var newSelection = e.AddedItems[0] as Edition;
@@ -33,7 +33,7 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
             if(newSelection.isCurrent==false) //Because they've just gotten to the region page.
             {
                 //Switch the current edition to a new one.
-                var oldEdition = hs.First(p => p.isCurrent == true);
+                var oldEdition = editions.First(p => p.isCurrent == true);
                 oldEdition.isCurrent = false;
                 newSelection.isCurrent = true;
 
