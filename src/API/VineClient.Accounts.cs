@@ -148,16 +148,8 @@ namespace Calsania.WinRT.API
             try
             {
                 waiting.UpdateBusyStatus("Connecting...");
-                var client = this;
-                // These fields can be null
-                string username = null;
-                string description = null;
-                string location = null;
-                string phoneNumber = null;
-                string ownerId = null;
                 string facebookId = await GetFacebookId(token);
-                await client.UpdateUserProfile(username, null, description, location, phoneNumber, ownerId,
-                    facebookId, token);
+                await UpdateUserProfile(facebookId: facebookId, facebookOauthToken: token);
                 FinishedFbookAuth?.Invoke(null, null);
             }
             catch (Exception ex)
@@ -177,8 +169,7 @@ namespace Calsania.WinRT.API
         private async Task<string> GetFacebookId(string token)
         {
             string json;
-            string fbUrl;
-            fbUrl =
+            string fbUrl =
                 "https://graph.facebook.com/me?sdk=ios&migration_bundle=fbsdk%3A20131010&format=json&access_token=" +
                 token;
             using (var client = new HttpClient())

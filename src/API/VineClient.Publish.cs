@@ -26,10 +26,9 @@ namespace Calsania.WinRT.API {
                     entities = new List<Entity>()
                 };
                 var json = await JsonConvert.SerializeObjectAsync(req);
-                string postContent = json;
-                var res = await client.PostAsync(POST_PATH.Remove(POST_PATH.LastIndexOf("/")), new StringContent(postContent, Encoding.UTF8, "application/json"));
-                postContent = await res.Content.ReadAsStringAsync();
-                var response = await JsonConvert.DeserializeObjectAsync<NewPostResponse>(postContent);
+                var res = await client.PostAsync(POST_PATH.Remove(POST_PATH.LastIndexOf("/")), new StringContent(json, Encoding.UTF8, "application/json"));
+                json = await res.Content.ReadAsStringAsync();
+                var response = await JsonConvert.DeserializeObjectAsync<NewPostResponse>(json);
                 if (response.success) {
                     return response.data.postId;
                 }

@@ -113,9 +113,7 @@ namespace Calsania.API
 
                 using (HttpClient client = CreateHttpClient())
                 {
-                    HttpResponseMessage response;
-
-                    response = await client.PostAsync(path, new FormUrlEncodedContent(content));
+                    HttpResponseMessage response = await client.PostAsync(path, new FormUrlEncodedContent(content));
 
                     string result = await response.Content.ReadAsStringAsync();
                     BaseResponse resultCast = await JsonConvert.DeserializeObjectAsync<BaseResponse>(result);
@@ -156,9 +154,7 @@ namespace Calsania.API
 
                 using (HttpClient client = CreateHttpClient())
                 {
-                    HttpResponseMessage response;
-
-                    response = await client.GetAsync(path);
+                    HttpResponseMessage response = await client.GetAsync(path);
 
                     string result = await response.Content.ReadAsStringAsync();
 
@@ -209,9 +205,7 @@ namespace Calsania.API
 
                 using (HttpClient client = CreateHttpClient())
                 {
-                    HttpResponseMessage response;
-
-                    response = await client.GetAsync(path);
+                    HttpResponseMessage response = await client.GetAsync(path);
 
                     string result = await response.Content.ReadAsStringAsync();
 

@@ -49,9 +49,8 @@ namespace Calsania.WinRT.Helpers
                             var file = await ApplicationData.Current.TemporaryFolder.GetFileAsync(fileName);
 
                             //if it exists, use it
-                            StorageFile tempFile = file;
                             //open the file
-                            mediaElement.SetSource(await tempFile.OpenAsync(FileAccessMode.Read), @"video/mp4");
+                            mediaElement.SetSource(await file.OpenAsync(FileAccessMode.Read), @"video/mp4");
 
 
                             //File existed, so we don't need to download it
@@ -71,11 +70,10 @@ namespace Calsania.WinRT.Helpers
                                 mediaElement.Source = null;
                                 //if file doesnt exist, create cache
                                 StorageFile tempFile = await ApplicationData.Current.TemporaryFolder.CreateFileAsync(fileName, CreationCollisionOption.GenerateUniqueName);
-                                StorageFile streamTest = tempFile;
 
-                                using (var testStream = await streamTest.OpenStreamForWriteAsync())
+                                using (var fileStream = await tempFile.OpenStreamForWriteAsync())
                                 {
-                                    await stream.CopyToAsync(testStream);
+                                    await stream.CopyToAsync(fileStream);
                                     stream.Dispose();
                                 }
 
@@ -123,10 +121,9 @@ namespace Calsania.WinRT.Helpers
                             var file = await ApplicationData.Current.TemporaryFolder.GetFileAsync(fileName);
 
                             //if it exists, use it
-                            StorageFile tempFile = file;
                             //open the file
                             BitmapImage bmi = new BitmapImage();
-                            await bmi.SetSourceAsync(await tempFile.OpenAsync(FileAccessMode.Read));
+                            await bmi.SetSourceAsync(await file.OpenAsync(FileAccessMode.Read));
                             image.Source = bmi;
 
 

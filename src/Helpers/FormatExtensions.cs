@@ -53,11 +53,11 @@ namespace Calsania.WinRT.Helpers
         {
             if (number > 1000000)
             {
-                return string.Format("{0:0.#}", number / (1000.0 * 1000.0)).ToString() + "M";
+                return string.Format("{0:0.#}", number / (1000.0 * 1000.0)) + "M";
             }
             else if (number > 100000)
             {
-                return string.Format("{0:0.#}", number / (1000.0)).ToString() + "K";
+                return string.Format("{0:0.#}", number / (1000.0)) + "K";
             }
             else if (number < 10)
             {

@@ -67,10 +67,9 @@ namespace Calsania.WinRT.UserControls
 
         private bool validEmail(string email)
         {
-            String emailv = email;
-            int atLocation = emailv.IndexOf("@");
-            int dotLocation = emailv.LastIndexOf(".");
-            return atLocation >= 1 && dotLocation >= atLocation + 2 && dotLocation + 2 < emailv.Length;
+            int atLocation = email.IndexOf("@");
+            int dotLocation = email.LastIndexOf(".");
+            return atLocation >= 1 && dotLocation >= atLocation + 2 && dotLocation + 2 < email.Length;
         }
 
         private void FlyoutWindow_BackButtonClick(object sender, Windows.UI.Xaml.RoutedEventArgs e)
@@ -83,8 +82,7 @@ namespace Calsania.WinRT.UserControls
             var inputTextDialog = new WinRTXamlToolkit.Controls.InputDialog();
             inputTextDialog.Background = new Windows.UI.Xaml.Media.SolidColorBrush(Windows.UI.Colors.White);
 
-            var result = await inputTextDialog.ShowAsync("Reset Password", "Enter your email address", new string[] { "Ok" });
-            var email = result;
+            var email = await inputTextDialog.ShowAsync("Reset Password", "Enter your email address", new string[] { "Ok" });
 
             if (!string.IsNullOrEmpty(email))
             {

@@ -172,15 +172,13 @@ DisplayOrientations.Portrait;
             picker.SuggestedStartLocation = PickerLocationId.VideosLibrary;
             picker.SettingsIdentifier = "vidPick";
             picker.CommitButtonText = "Choose";
-            var uploadFile = await picker.PickSingleFileAsync();
-            StorageFile file = (StorageFile)uploadFile;
-            StorageFile sFile = file;
+            StorageFile file = await picker.PickSingleFileAsync();
             // Ensure a file was selected
-            if (sFile != null)
+            if (file != null)
             {
                 EasyTracker.GetTracker().SendEvent("Post", "Record", "File", 0);
-                var stream = await sFile.OpenReadAsync();
-                var videoThumbnail = await sFile.GetThumbnailAsync(ThumbnailMode.PicturesView);
+                var stream = await file.OpenReadAsync();
+                var videoThumbnail = await file.GetThumbnailAsync(ThumbnailMode.PicturesView);
                 PostFinishFlyout finisher = new PostFinishFlyout(stream, videoThumbnail);
                 finisher.Show();
             }
@@ -206,8 +204,7 @@ DisplayOrientations.Portrait;
                     string clips = "";
                     foreach (var clip in this.videoClips)
                     {
-                        var clipStream = await clip.OpenStreamForReadAsync();
-                        using (var readStream = clipStream)
+                        using (var readStream = await clip.OpenStreamForReadAsync())
                         {
                             var clipBytes = await this.ReadFully(readStream);
                             var base64str = Convert.ToBase64String(clipBytes);
@@ -219,13 +216,12 @@ DisplayOrientations.Portrait;
                     {
                         var response = await client.PostAsync("https://dev.quicktellapp.com/upload/mergemp4",
                             new StringContent(clips));
-                        var stream = await response.Content.ReadAsStreamAsync();
-                        using (var handStream = stream)
+                        using (var renderedStream = await response.Content.ReadAsStreamAsync())
                         {
                             var saveFile = await Windows.Storage.ApplicationData.Current.TemporaryFolder.CreateFileAsync(Guid.NewGuid().ToString() + "-render.mp4");
                             using (var outstream = await saveFile.OpenStreamForWriteAsync())
                             {
-                                await handStream.CopyToAsync(outstream);
+                                await renderedStream.CopyToAsync(outstream);
                             }
                             busy.Close();
                             var video = await saveFile.OpenReadAsync();

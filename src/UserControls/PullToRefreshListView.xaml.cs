@@ -190,7 +190,7 @@ namespace Calsania.WinRT.UserControls
             var listView = dependencyObject as PullToRefreshListView;
             if (listView != null)
             {
-                var value = (bool)dependencyPropertyChangedEventArgs.NewValue && (bool)dependencyPropertyChangedEventArgs.NewValue;
+                var value = (bool)dependencyPropertyChangedEventArgs.NewValue;
                 listView.TheListView.IsSwipeEnabled = value;
             }
         }
@@ -210,7 +210,7 @@ namespace Calsania.WinRT.UserControls
             var listView = dependencyObject as PullToRefreshListView;
             if (listView != null)
             {
-                var value = (bool)dependencyPropertyChangedEventArgs.NewValue && (bool)dependencyPropertyChangedEventArgs.NewValue;
+                var value = (bool)dependencyPropertyChangedEventArgs.NewValue;
                 listView.TheListView.IsItemClickEnabled = value;
             }
         }
@@ -220,7 +220,7 @@ namespace Calsania.WinRT.UserControls
             var listView = dependencyObject as PullToRefreshListView;
             if (listView != null)
             {
-                listView.SetIsLoading((bool)dependencyPropertyChangedEventArgs.NewValue && (bool)dependencyPropertyChangedEventArgs.NewValue);
+                listView.SetIsLoading((bool)dependencyPropertyChangedEventArgs.NewValue);
             }
         }
 

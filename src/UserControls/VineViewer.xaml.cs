@@ -111,8 +111,7 @@ namespace Calsania.WinRT.UserControls
                 else
                     { data.myRepostId = 0; } //assume success and go from that
 
-                var newValue = await App.vineClient.PostRepost(data.postId, originalRepostId);
-                data.myRepostId = newValue;
+                data.myRepostId = await App.vineClient.PostRepost(data.postId, originalRepostId);
             }
             catch
             {

@@ -27,8 +27,7 @@ namespace Calsania.WinRT.ViewModels
         {
             if (RichComments != null)
             {
-                Comments tempComments = await App.vineClient.GetComments(this.postId, -1, -1);
-                this.currentComments = tempComments;
+                this.currentComments = await App.vineClient.GetComments(this.postId, -1, -1);
 
                 RichComments.Clear();
                 List<RichComment> richComments = ToRichComments(this.currentComments.records);
@@ -47,10 +46,8 @@ namespace Calsania.WinRT.ViewModels
                     {
                         IsLoading = true;
 
-                        Comments tempComments =
+                        this.currentComments =
                             await App.vineClient.GetComments(this.postId, (int)this.currentComments.nextPage, this.currentComments.anchor);
-
-                        this.currentComments = tempComments;
 
                         List<RichComment> richComments = ToRichComments(this.currentComments.records);
                         for (int i = 0; i < richComments.Count; i++)

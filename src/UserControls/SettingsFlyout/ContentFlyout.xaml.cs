@@ -34,7 +34,7 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
                     {
                         try
                         {
-                            await App.vineClient.UpdateUserProfile(null, null, null, null, null, null, null, null, null, null, null, true);
+                            await App.vineClient.UpdateUserProfile(@private: true);
                             (this.DataContext as UserProfile).@private = sending.IsOn;
                         }
                         catch (Exception ex)
@@ -53,7 +53,7 @@ namespace Calsania.WinRT.UserControls.SettingsFlyout
                     info.Commands.Add(new UICommand("Unprotect", async (ui) => 
                     { try
                         {
-                            await App.vineClient.UpdateUserProfile(null, null, null, null, null, null, null, null, null, null, null, false); 
+                            await App.vineClient.UpdateUserProfile(@private: false); 
                             (this.DataContext as UserProfile).@private = sending.IsOn; 
                         }
                         catch(Exception ex)
