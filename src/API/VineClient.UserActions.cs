@@ -106,7 +106,7 @@ namespace Calsania.WinRT.API
         #endregion
 
         #region notifications
-        public async Task<Notifications> GetUserNotifications(int page = -1, long anchor = -1, int size = 20)
+        public async Task<Notifications> GetUserNotifications(int page = -1, long anchor = -1, int size = NOTIFICATIONS_SIZE)
         {
             if (IsAuthenticated)
             {
