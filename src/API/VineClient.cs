@@ -155,17 +155,17 @@ namespace Calsania.WinRT.API
 
         public HttpClient CreateHttpClient()
         {
-            HttpClient _httpClient = new HttpClient(new HttpClientHandler()
+            HttpClient client = new HttpClient(new HttpClientHandler()
             {
                 AutomaticDecompression = System.Net.DecompressionMethods.Deflate | System.Net.DecompressionMethods.GZip
             });
-            _httpClient.DefaultRequestHeaders.Add("X-Vine-Client", "android/1.4.4");
+            client.DefaultRequestHeaders.Add("X-Vine-Client", "android/1.4.4");
             if (this.VineAuthState == AuthenticationState.Authenticated)
-                _httpClient.DefaultRequestHeaders.Add("vine-session-id", CurrentVineUser.key);
-            _httpClient.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (Linux; U; Android 2.3; en-us) AppleWebKit/999+ (KHTML, like Gecko) Safari/999.9");
-            _httpClient.DefaultRequestHeaders.AcceptLanguage.ParseAdd(@"en;q=1, fr;q=0.9, de;q=0.8, ja;q=0.7, nl;q=0.6, it;q=0.5");
+                client.DefaultRequestHeaders.Add("vine-session-id", CurrentVineUser.key);
+            client.DefaultRequestHeaders.UserAgent.ParseAdd("Mozilla/5.0 (Linux; U; Android 2.3; en-us) AppleWebKit/999+ (KHTML, like Gecko) Safari/999.9");
+            client.DefaultRequestHeaders.AcceptLanguage.ParseAdd(@"en;q=1, fr;q=0.9, de;q=0.8, ja;q=0.7, nl;q=0.6, it;q=0.5");
 
-            return _httpClient;
+            return client;
         }
 
         public bool IsAuthenticated

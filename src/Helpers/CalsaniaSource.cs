@@ -40,7 +40,7 @@ namespace Calsania.WinRT.Helpers
                         mediaElement.Source = null;
 
                         string fileName = (mediaElement.Tag == null ? Guid.NewGuid().ToString() : mediaElement.Tag.ToString()) + ".mp4";
-                        bool bContinue = false;
+                        bool needsDownload = false;
 
                         try
                         {
@@ -58,11 +58,11 @@ namespace Calsania.WinRT.Helpers
                         catch
                         {
                             //File did not exist, so will download it
-                            bContinue = true;
+                            needsDownload = true;
                         }
 
                         //only run this if download is needed
-                        if (bContinue)
+                        if (needsDownload)
                         {
                             using (var client = App.vineClient.CreateHttpClient())
                             {
@@ -113,7 +113,7 @@ namespace Calsania.WinRT.Helpers
                         image.Source = null;
 
                         string fileName = (image.Tag == null ? Guid.NewGuid().ToString() : image.Tag.ToString()) + ".jpg";
-                        bool bContinue = false;
+                        bool needsDownload = false;
                         try
                         {
                             //Try to read from the cache
@@ -131,11 +131,11 @@ namespace Calsania.WinRT.Helpers
                         }
                         catch
                         {
-                            bContinue = true;
+                            needsDownload = true;
                         }
 
                         //only run this if download is needed
-                        if (bContinue)
+                        if (needsDownload)
                         {
                             using (var client = App.vineClient.CreateHttpClient())
                             {

@@ -108,11 +108,11 @@ namespace Calsania.WinRT.UserControls
                 VineRecord item = sender as VineRecord;
                 if (item != null)
                 {
-                    FrameworkElement lvi = (FrameworkElement)this.vineTimelineList.ContainerFromItem(item);
-                    if (lvi != null)
+                    FrameworkElement listViewItem = (FrameworkElement)this.vineTimelineList.ContainerFromItem(item);
+                    if (listViewItem != null)
                     {
-                        MediaElement m = lvi.FindVisualChild("vineVideoElement") as MediaElement;
-                        m.Play();
+                        MediaElement video = listViewItem.FindVisualChild("vineVideoElement") as MediaElement;
+                        video.Play();
                     }
                 }
             }

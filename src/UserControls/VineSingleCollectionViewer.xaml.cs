@@ -38,16 +38,16 @@ namespace Calsania.WinRT.UserControls
 
         static void listPaddingCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            var vsw = d as VineSingleCollectionViewer;
-            var vineTimelineList = vsw.TheListView;
-            vsw.ListViewPadding = (Thickness)e.NewValue;
+            var viewer = d as VineSingleCollectionViewer;
+            var vineTimelineList = viewer.TheListView;
+            viewer.ListViewPadding = (Thickness)e.NewValue;
 
             vineTimelineList.Loaded += (sender1, e1) =>
             {
                 // find scrollbar and ajust for padding
-                var sv = vineTimelineList.GetVisualDescendents<ScrollViewer>(true).First();
+                var scrollViewer = vineTimelineList.GetVisualDescendents<ScrollViewer>(true).First();
 
-                var scrollbar = sv.GetVisualDescendents<ScrollBar>(true)
+                var scrollbar = scrollViewer.GetVisualDescendents<ScrollBar>(true)
                     .First(p => p.Orientation == Orientation.Vertical);
 
                 scrollbar.Margin = (Thickness)e.NewValue;
