@@ -134,6 +134,13 @@ namespace Calsania.WinRT
         {
             if (!vineClient.IsAuthenticated)
             {
+                if (Window.Current.Content == null)
+                {
+                    var rootFrame = new Frame();
+                    Window.Current.Content = rootFrame;
+                    rootFrame.Navigate(typeof(MainPage));
+                }
+                Window.Current.Activate();
                 return;
             }
 

@@ -54,17 +54,21 @@ namespace Calsania.WinRT
             this.navigationHelper.SaveState += navigationHelper_SaveState;
 
             //add the handler to show the UI Block grid
-            HelperEvents.FlyoutOpened += (sender, e) =>
-            {
-                //make sure we only make it visible when the last flyout is not the login flyout
-                if (!isOverlayOpened)
-                    uiBlockGrid.Visibility = Visibility.Visible;
-            };
+            HelperEvents.FlyoutOpened += HelperEvents_FlyoutOpened;
             //add the handler to hide the UI Block grid
-            HelperEvents.NoMoreFlyout += (sender, e) =>
-            {
-                uiBlockGrid.Visibility = Visibility.Collapsed;
-            };
+            HelperEvents.NoMoreFlyout += HelperEvents_NoMoreFlyout;
+        }
+
+        private void HelperEvents_FlyoutOpened(object sender, EventArgs e)
+        {
+            //make sure we only make it visible when the last flyout is not the login flyout
+            if (!isOverlayOpened)
+                uiBlockGrid.Visibility = Visibility.Visible;
+        }
+
+        private void HelperEvents_NoMoreFlyout(object sender, EventArgs e)
+        {
+            uiBlockGrid.Visibility = Visibility.Collapsed;
         }
 
         /// <summary>
@@ -117,6 +121,8 @@ namespace Calsania.WinRT
         protected override void OnNavigatedFrom(NavigationEventArgs e)
         {
             navigationHelper.OnNavigatedFrom(e);
+            HelperEvents.FlyoutOpened -= HelperEvents_FlyoutOpened;
+            HelperEvents.NoMoreFlyout -= HelperEvents_NoMoreFlyout;
         }
 
         #endregion

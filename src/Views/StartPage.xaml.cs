@@ -4,6 +4,7 @@ using Calsania.WinRT.Helpers;
 using Calsania.WinRT.ViewModels;
 using Windows.UI.Xaml;
 using Windows.UI.Xaml.Controls;
+using Windows.UI.Xaml.Navigation;
 
 namespace Calsania.WinRT.Views
 {
@@ -23,10 +24,7 @@ namespace Calsania.WinRT.Views
             this.AutoPlayOnLoad = autoPlayOnLoad;
             VineModel model = App.mainViewModel;
             model.VinesLoaded += vM_VinesLoaded;
-            model.ErrorLoading += (s, args) =>
-            {
-                this.vineTimelineList.ShowError("Couldn't load posts");
-            };
+            model.ErrorLoading += vM_ErrorLoading;
             this.DataContext = model;
             this.vineTimelineList.Refresh += (sender, e) =>
             {
@@ -64,6 +62,18 @@ namespace Calsania.WinRT.Views
             {
                 this.vineTimelineList.Play(sender as VineRecord);
             }
+        }
+
+        private void vM_ErrorLoading(object sender, EventArgs e)
+        {
+            this.vineTimelineList.ShowError("Couldn't load posts");
+        }
+
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            var model = this.DataContext as VineModel;
+            model.VinesLoaded -= vM_VinesLoaded;
+            model.ErrorLoading -= vM_ErrorLoading;
         }
 
         private void newPostButton_Click(object sender, RoutedEventArgs e)
