@@ -29,6 +29,10 @@ namespace Calsania.WinRT.Helpers
                 {
                     richTextBlock.SetCalsaniaText(content, richTextBlock.Tag as List<API.Models.Entity>);
                 }
+                else
+                {
+                    richTextBlock.Blocks.Clear();
+                }
             }
         }
     }

@@ -65,8 +65,8 @@ namespace Calsania.WinRT.Helpers
                         if (needsDownload)
                         {
                             using (var client = App.vineClient.CreateHttpClient())
+                            using (Stream stream = await client.GetStreamAsync(url))
                             {
-                                Stream stream = await client.GetStreamAsync(url);
                                 mediaElement.Source = null;
                                 //if file doesnt exist, create cache
                                 StorageFile tempFile = await ApplicationData.Current.TemporaryFolder.CreateFileAsync(fileName, CreationCollisionOption.GenerateUniqueName);
@@ -74,7 +74,6 @@ namespace Calsania.WinRT.Helpers
                                 using (var fileStream = await tempFile.OpenStreamForWriteAsync())
                                 {
                                     await stream.CopyToAsync(fileStream);
-                                    stream.Dispose();
                                 }
 
                                 //open the file
@@ -123,7 +122,10 @@ namespace Calsania.WinRT.Helpers
                             //if it exists, use it
                             //open the file
                             BitmapImage bmi = new BitmapImage();
-                            await bmi.SetSourceAsync(await file.OpenAsync(FileAccessMode.Read));
+                            using (var fileStream = await file.OpenAsync(FileAccessMode.Read))
+                            {
+                                await bmi.SetSourceAsync(fileStream);
+                            }
                             image.Source = bmi;
 
 
@@ -138,18 +140,21 @@ namespace Calsania.WinRT.Helpers
                         if (needsDownload)
                         {
                             using (var client = App.vineClient.CreateHttpClient())
+                            using (Stream stream = await client.GetStreamAsync(url))
                             {
-                                Stream stream = await client.GetStreamAsync(url);
                                 //if file doesnt exist, create cache
-                                StorageFile tempFile = await ApplicationData.Current.TemporaryFolder.CreateFileAsync(fileName, CreationCollisionOption.GenerateUniqueName);
-                                var writeStream = await tempFile.OpenStreamForWriteAsync();
-                                await stream.CopyToAsync(writeStream);
-                                stream.Dispose();
-                                writeStream.Dispose();
+                                StorageFile tempFile = await ApplicationData.Current.TemporaryFolder.CreateFileAsync(fileName, CreationCollisionOption.ReplaceExisting);
+                                using (var writeStream = await tempFile.OpenStreamForWriteAsync())
+                                {
+                                    await stream.CopyToAsync(writeStream);
+                                }
 
                                 //open the file
                                 BitmapImage bmi = new BitmapImage();
-                                await bmi.SetSourceAsync(await tempFile.OpenAsync(FileAccessMode.Read));
+                                using (var fileStream = await tempFile.OpenAsync(FileAccessMode.Read))
+                                {
+                                    await bmi.SetSourceAsync(fileStream);
+                                }
                                 image.Source = bmi;
                             }
                         }
