@@ -64,6 +64,7 @@ namespace Calsania.WinRT.UserControls
                 (this.DataContext as CommentModel).RichComments.Insert(0, richComment);
                 var list = this.GetVisualDescendents<ListView>(true).First();
                 list.ScrollIntoView(richComment);
+                textbox.Text = "";
             }
             catch(Exception ex)
             {
@@ -73,7 +74,6 @@ namespace Calsania.WinRT.UserControls
             {
                 (this.DataContext as CommentModel).IsLoading = false;
                 textbox.IsEnabled = button.IsEnabled = true;
-                textbox.Text = "";
             }
         }
 

@@ -82,8 +82,9 @@ namespace Calsania.WinRT.UserControls
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "Couldn't load explore");
             }
             finally
             {

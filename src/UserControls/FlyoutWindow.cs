@@ -20,6 +20,8 @@ namespace Calsania.WinRT.UserControls
         public static readonly DependencyProperty HeaderBackgroundBrushProperty = DependencyProperty.Register("HeaderBackgroundBrush", typeof(SolidColorBrush), typeof(FlyoutWindow), new PropertyMetadata(null, null));
         public static readonly DependencyProperty HeaderForegroundBrushProperty = DependencyProperty.Register("HeaderForegroundBrush", typeof(SolidColorBrush), typeof(FlyoutWindow), new PropertyMetadata(new SolidColorBrush(Colors.White), null));
         private Popup popup;
+        private TypedEventHandler<InputPane, InputPaneVisibilityEventArgs> inputPaneShowing;
+        private TypedEventHandler<InputPane, InputPaneVisibilityEventArgs> inputPaneHiding;
 
         public FlyoutWindow()
         {
@@ -131,16 +133,18 @@ namespace Calsania.WinRT.UserControls
             int flyoutOffset = 0;
 
 
-            InputPane.GetForCurrentView().Showing += delegate(InputPane s, InputPaneVisibilityEventArgs args)
+            inputPaneShowing = delegate(InputPane s, InputPaneVisibilityEventArgs args)
             {
                 flyoutOffset = (int)args.OccludedRect.Height;
                 this.popup.Height = this.popup.Height - flyoutOffset;
             };
+            InputPane.GetForCurrentView().Showing += inputPaneShowing;
 
-            InputPane.GetForCurrentView().Hiding += delegate(InputPane s, InputPaneVisibilityEventArgs args)
+            inputPaneHiding = delegate(InputPane s, InputPaneVisibilityEventArgs args)
             {
                 this.popup.Height = this.popup.Height + flyoutOffset;
             };
+            InputPane.GetForCurrentView().Hiding += inputPaneHiding;
 
             this.popup.IsOpen = true;
             HelperEvents.OpenFlyout();
@@ -166,6 +170,9 @@ namespace Calsania.WinRT.UserControls
         private void FlyoutWindow_Unloaded(object sender, RoutedEventArgs e)
         {
             HelperEvents.FlyoutCloseRequested -= FlyoutCloseRequested;
+            Window.Current.SizeChanged -= Current_SizeChanged;
+            InputPane.GetForCurrentView().Showing -= inputPaneShowing;
+            InputPane.GetForCurrentView().Hiding -= inputPaneHiding;
         }
     }
 }

@@ -34,12 +34,18 @@ namespace Calsania.WinRT.UserControls
         {
             var frame = d as NotificationFrame;
             frame.notificationList.Padding = (Thickness)e.NewValue;
-            frame.notificationList.Loaded += (sender1, e1) =>
+            RoutedEventHandler setScrollBarMargin = null;
+            setScrollBarMargin = (sender1, e1) =>
             {
+                frame.notificationList.Loaded -= setScrollBarMargin;
                 var scroller = frame.notificationList.GetVisualDescendents<ScrollViewer>(true).First();
                 var verticalScrollBar = scroller.GetVisualDescendents<ScrollBar>(true).First(p => p.Orientation == Orientation.Vertical);
                 verticalScrollBar.Margin = (Thickness)e.NewValue;
             };
+            if (frame.notificationList.IsLoaded)
+                setScrollBarMargin(null, null);
+            else
+                frame.notificationList.Loaded += setScrollBarMargin;
             
         }
 

@@ -53,6 +53,7 @@ namespace Calsania.WinRT.UserControls
                 catch (Exception ex)
                 {
                     System.Diagnostics.Debug.WriteLine("Error: {0}", ex.Message);
+                    MessageBox.Show(ex.Message);
                 }
             };
             menu.Items.Add(menuitemBlockUser);
@@ -70,6 +71,7 @@ namespace Calsania.WinRT.UserControls
                 catch (Exception ex)
                 {
                     System.Diagnostics.Debug.WriteLine("Error: {0}", ex.Message);
+                    MessageBox.Show(ex.Message);
                 }
             };
             menu.Items.Add(menuitemSpam);
@@ -95,6 +97,7 @@ namespace Calsania.WinRT.UserControls
                 catch (Exception ex)
                 {
                     System.Diagnostics.Debug.WriteLine("Error: {0}", ex.Message);
+                    MessageBox.Show(ex.Message);
                 }
             };
             menu.Items.Add(menuitemReposts);

@@ -74,8 +74,8 @@ namespace Calsania.WinRT.UserControls
         private void IsUIEnable(bool isEnabled)
         {
             uploadButton.IsEnabled = isEnabled;
-            facebookSwitch.IsEnabled = isEnabled;
-            twitterSwitch.IsEnabled = isEnabled;
+            facebookSwitch.IsEnabled = isEnabled && App.vineClient.CurrentVineUser.facebookConnected;
+            twitterSwitch.IsEnabled = isEnabled && App.vineClient.CurrentVineUser.twitterConnected;
             descriptionText.IsEnabled = isEnabled;
             if (!isEnabled)
             {

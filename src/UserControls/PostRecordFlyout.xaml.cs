@@ -73,9 +73,11 @@ DisplayOrientations.Portrait;
         {
             if (!stopped)
             {
+                timer.Stop();
                 await vidCapture.StopRecordAsync();
             }
             await vidCapture.StopPreviewAsync();
+            vidCapture.Dispose();
         }
         
         async private void Grid_PointerPressed(object sender, PointerRoutedEventArgs e)
@@ -195,6 +197,11 @@ DisplayOrientations.Portrait;
 
         async private void doneButton_Click(object sender, RoutedEventArgs e)
         {
+            Grid_PointerReleased(null, null);
+            while (!stopped)
+            {
+                await Task.Delay(100);
+            }
             try
             {
                 if (this.videoClips.Count > 1)

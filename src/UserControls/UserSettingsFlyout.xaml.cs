@@ -107,6 +107,7 @@ namespace Calsania.WinRT.UserControls
                     var dialog = new Windows.UI.Popups.MessageDialog("Usernames must be between 3 and 32 characters.");
                     await dialog.ShowAsync();
                     textbox.Text = vM.User.username;
+                    return;
                 }
                 try
                 {
@@ -255,10 +256,13 @@ namespace Calsania.WinRT.UserControls
         {
             if (!vM.User.facebookConnected)
             {
-                App.vineClient.FinishedFbookAuth += (sender1, e1) =>
+                EventHandler connected = null;
+                connected = (sender1, e1) =>
                 {
+                    App.vineClient.FinishedFbookAuth -= connected;
                     vM.User.facebookConnected = true;
                 };
+                App.vineClient.FinishedFbookAuth += connected;
                 App.vineClient.VineStartFbookAuth();
             }
             else

@@ -52,13 +52,19 @@ namespace Calsania.WinRT.UserControls
 
             var vineTimelineList = vineCollView.TheListView;
             vineCollView.ListViewPadding = (Thickness)e.NewValue;
-            vineTimelineList.Loaded += (sender1, e1) =>
+            RoutedEventHandler setScrollBarMargin = null;
+            setScrollBarMargin = (sender1, e1) =>
             {
+                vineTimelineList.Loaded -= setScrollBarMargin;
                 //fix the ListView scrollbar margins
                 var scrollViewer = vineTimelineList.GetVisualDescendents<ScrollViewer>(true).First();
                 var scrollBar = scrollViewer.GetVisualDescendents<ScrollBar>(true).First(p => p.Orientation == Orientation.Vertical);
                 scrollBar.Margin = (Thickness)e.NewValue;
             };
+            if (vineTimelineList.IsLoaded)
+                setScrollBarMargin(null, null);
+            else
+                vineTimelineList.Loaded += setScrollBarMargin;
         }
 
         public bool IsProfileInfoVisible
@@ -216,14 +222,17 @@ namespace Calsania.WinRT.UserControls
             }
 
             //show a "no posts" message if the user has no posts.
-            viewModel.ErrorLoading += (s, args) =>
-            {
-                showError("Couldn't load posts");
-            };
+            viewModel.ErrorLoading -= viewModel_ErrorLoading;
+            viewModel.ErrorLoading += viewModel_ErrorLoading;
 
             if (viewModel.User.postCount == 0)
                 showError((viewModel.User.IsMe ? "You haven't" : (viewModel.User.username + " hasn't")) + " posted anything yet");
 
+        }
+
+        private void viewModel_ErrorLoading(object sender, EventArgs e)
+        {
+            showError("Couldn't load posts");
         }
 
         private void showError(string msg)

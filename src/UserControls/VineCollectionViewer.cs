@@ -25,6 +25,7 @@ namespace Calsania.WinRT.UserControls
         public VineCollectionViewer()
         {
             Loaded += VineCollectionViewer_Loaded;
+            Unloaded += VineCollectionViewer_Unloaded;
             ItemClick += vineTimelineList_ItemClick;
         }
 
@@ -77,14 +78,23 @@ namespace Calsania.WinRT.UserControls
 
             var scrollViewer = TheListView.GetVisualDescendents<ScrollViewer>().FirstOrDefault();
 
+            scrollViewer.ViewChanged -= scrollViewer_ViewChanged;
             scrollViewer.ViewChanged += scrollViewer_ViewChanged;
             
            
             /*Pause on link click*/
-            ProtocolNavigationHelper.OnLinkLaunch += (senderE, eE) =>
-            {
-                MediaHelper.PauseAll(this);
-            };
+            ProtocolNavigationHelper.OnLinkLaunch -= ProtocolNavigationHelper_OnLinkLaunch;
+            ProtocolNavigationHelper.OnLinkLaunch += ProtocolNavigationHelper_OnLinkLaunch;
+        }
+
+        private void ProtocolNavigationHelper_OnLinkLaunch(object sender, EventArgs e)
+        {
+            MediaHelper.PauseAll(this);
+        }
+
+        private void VineCollectionViewer_Unloaded(object sender, RoutedEventArgs e)
+        {
+            ProtocolNavigationHelper.OnLinkLaunch -= ProtocolNavigationHelper_OnLinkLaunch;
         }
 
         public void scrollViewer_ViewChanged(object sender, ScrollViewerViewChangedEventArgs e)

@@ -28,7 +28,7 @@ namespace Calsania.WinRT.UserControls
 
         public static readonly DependencyProperty ListPaddingProperty =
             DependencyProperty.Register("ListPadding", typeof(Thickness),
-                typeof(FlyoutWindow), new PropertyMetadata(new Thickness(0), listPaddingCallback));
+                typeof(VineSingleCollectionViewer), new PropertyMetadata(new Thickness(0), listPaddingCallback));
 
         public Thickness ListPadding
         {
@@ -42,8 +42,10 @@ namespace Calsania.WinRT.UserControls
             var vineTimelineList = viewer.TheListView;
             viewer.ListViewPadding = (Thickness)e.NewValue;
 
-            vineTimelineList.Loaded += (sender1, e1) =>
+            RoutedEventHandler setScrollBarMargin = null;
+            setScrollBarMargin = (sender1, e1) =>
             {
+                vineTimelineList.Loaded -= setScrollBarMargin;
                 // find scrollbar and ajust for padding
                 var scrollViewer = vineTimelineList.GetVisualDescendents<ScrollViewer>(true).First();
 
@@ -52,6 +54,10 @@ namespace Calsania.WinRT.UserControls
 
                 scrollbar.Margin = (Thickness)e.NewValue;
             };
+            if (vineTimelineList.IsLoaded)
+                setScrollBarMargin(null, null);
+            else
+                vineTimelineList.Loaded += setScrollBarMargin;
         }
 
         #endregion
