@@ -25,12 +25,19 @@ namespace Calsania.WinRT.API
     {
         private async void UpdateCurrentUser()
         {
-            UserProfile profile = await App.vineClient.GetUserProfile("me");
-            CurrentVineUser.avatarUrl = profile.avatarUrl;
-            CurrentVineUser.username = profile.username;
-            CurrentVineUser.facebookConnected = profile.facebookConnected;
-            CurrentVineUser.twitterConnected = profile.twitterConnected;
-            ApplicationSettings.SetSetting<string>("vineCurrentUser", JsonConvert.SerializeObject(CurrentVineUser), true);
+            try
+            {
+                UserProfile profile = await App.vineClient.GetUserProfile("me");
+                CurrentVineUser.avatarUrl = profile.avatarUrl;
+                CurrentVineUser.username = profile.username;
+                CurrentVineUser.facebookConnected = profile.facebookConnected;
+                CurrentVineUser.twitterConnected = profile.twitterConnected;
+                ApplicationSettings.SetSetting<string>("vineCurrentUser", JsonConvert.SerializeObject(CurrentVineUser), true);
+            }
+            catch (Exception ex)
+            {
+                System.Diagnostics.Debug.WriteLine((ex.InnerException ?? ex).Message);
+            }
         }
 
         public async Task<bool> AuthVine(string username, string password)

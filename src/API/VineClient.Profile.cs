@@ -91,10 +91,12 @@ namespace Calsania.WinRT.API {
             var pickerFile = await picker.CaptureFileAsync(CameraCaptureUIMode.Photo);
 
             if (pickerFile != null) {
-                var path = await PostUploadAvatar(await pickerFile.OpenStreamForReadAsync());
-                await UpdateUserProfile(avatarUrl: path);
+                using (var stream = await pickerFile.OpenStreamForReadAsync()) {
+                    var path = await PostUploadAvatar(stream);
+                    await UpdateUserProfile(avatarUrl: path);
 
-                return path;
+                    return path;
+                }
             } else {
                 return "";
             }

@@ -157,15 +157,12 @@ namespace Calsania.WinRT.API
 
         public static async Task ResetPassword(string email)
         {
-            UICommandInvokedHandler reset = (IUICommand command) => 
+            UICommandInvokedHandler reset = async (IUICommand command) => 
             {
-                Task.Run(async() => 
-                {
-                   await Network.HttpUtils.EasyGetPostOrDelete(USERS_RESET_PATH + WebUtility.UrlEncode(command.Id as string), false, false); 
+                await Network.HttpUtils.EasyGetPostOrDelete(USERS_RESET_PATH + WebUtility.UrlEncode(command.Id as string), false, false); 
 
-                   var msg = new MessageDialog("A link to reset your password was sent to your email.");
-                   await msg.ShowAsync();
-                });
+                var msg = new MessageDialog("A link to reset your password was sent to your email.");
+                await msg.ShowAsync();
             };
 
             var dlg = new MessageDialog("Instructions will be sent to your email address.", "Reset Password");

@@ -104,7 +104,7 @@ namespace Calsania.WinRT.API
 			await EasyGetPostOrDelete($"posts/{id}", isPost: false, isDelete: true);
 		}
 
-		public async Task<Comments> GetComments(long id, int page = -1, long? anchor = -1, int size = 20)
+		public async Task<Comments> GetComments(long id, int page = -1, long? anchor = null, int size = 20)
 		{
 			var url = $"timelines/posts/{id}/comments";
 			if (size != -1)
@@ -184,12 +184,22 @@ namespace Calsania.WinRT.API
 
 		public async Task<UserSearch> SearchUser(string query, int page = -1, long? anchor = null, int size = 20)
 		{
-			return await EasyDownloadJsonFromPath<UserSearch>($"users/search/{Uri.EscapeDataString(query)}");
+			var url = $"users/search/{Uri.EscapeDataString(query)}?size={size}";
+			if (anchor != null)
+				url += $"&anchor={anchor}";
+			if (page != -1)
+				url += $"&page={page}";
+			return await EasyDownloadJsonFromPath<UserSearch>(url);
 		}
 
 		public async Task<TagSearch> SearchTag(string query, int page = -1, long? anchor = null, int size = 20)
 		{
-            return await EasyDownloadJsonFromPath<TagSearch>($"tags/search/{Uri.EscapeDataString(query)}");
+			var url = $"tags/search/{Uri.EscapeDataString(query)}?size={size}";
+			if (anchor != null)
+				url += $"&anchor={anchor}";
+			if (page != -1)
+				url += $"&page={page}";
+            return await EasyDownloadJsonFromPath<TagSearch>(url);
         }
 
 		private async Task EasyGetPostOrDelete(string url, bool isPost = true, bool isDelete = false)
@@ -220,7 +230,7 @@ namespace Calsania.WinRT.API
 				{
 					LogService.Log($"Vine Exception: {e}");
 					if (response == null)
-						return;
+						throw;
 
 					var deserializedErrors = JsonConvert.DeserializeObject<Error>((await response.Content.ReadAsStringAsync()));
 
@@ -229,6 +239,7 @@ namespace Calsania.WinRT.API
 						App.IsPermenantlyBanned = true;
 						await Logout();
 					}
+					throw;
 				}
 			}
 			else

@@ -177,7 +177,7 @@ namespace Calsania.WinRT.API.Models
                         baseUrl += "RestaurantMainFeedLocationIcon@2x.png";
                     else if (catShortName.Contains("tech") || catShortName.Contains("office"))
                         baseUrl += "OfficeMainFeedLocationIcon@2x.png";
-                    else if (catShortName.Contains("nature") || catShortName.Contains("forrest"))
+                    else if (catShortName.Contains("nature") || catShortName.Contains("forest"))
                         baseUrl += "NatureMainFeedLocationIcon@2x.png";
                     else if (catShortName.Contains("night") || catShortName.Contains("club") || catShortName.Contains("pub"))
                         baseUrl += "NightlifeMainFeedLocationIcon@2x.png";
