@@ -46,8 +46,18 @@ namespace Calsania.WinRT.ViewModels
                     {
                         IsLoading = true;
 
-                        this.currentComments =
-                            await App.vineClient.GetComments(this.postId, (int)this.currentComments.nextPage, this.currentComments.anchor);
+                        try
+                        {
+                            this.currentComments =
+                                await App.vineClient.GetComments(this.postId, (int)this.currentComments.nextPage, this.currentComments.anchor);
+                        }
+                        catch
+                        {
+                            IsLoading = false;
+                            this.currentComments.nextPage = null;
+
+                            return new LoadMoreItemsResult { Count = 0 };
+                        }
 
                         List<RichComment> richComments = ToRichComments(this.currentComments.records);
                         for (int i = 0; i < richComments.Count; i++)

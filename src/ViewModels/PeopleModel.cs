@@ -48,6 +48,7 @@ namespace Calsania.WinRT.ViewModels
                         catch
                         {
                             IsLoading = false;
+                            currentUsers.nextPage = null;
 
                             return new Windows.UI.Xaml.Data.LoadMoreItemsResult { Count = 0 };
                         }

@@ -68,7 +68,16 @@ namespace Calsania.WinRT.ViewModels
             }
             else
             {
-                currentVineTimeline = await App.vineClient.GetTimeline(id, -1, "", true, false, false, false, true, (int)currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                try
+                {
+                    currentVineTimeline = await App.vineClient.GetTimeline(id, -1, "", true, false, false, false, true, (int)currentVineTimeline.nextPage, currentVineTimeline.anchor, 20, true);
+                }
+                catch
+                {
+                    if (ErrorLoading != null)
+                        ErrorLoading(null, null);
+                    return;
+                }
                 VineFeed.Clear();
                 for (int i = 0; i < currentVineTimeline.records.Count; i++)
                 {

@@ -50,9 +50,16 @@ namespace Calsania.WinRT.Tests
                 channel.LoadChannel(5);
                 channel.LoadChannel(5);
 
+                var post = new SingleVineFeedModel();
+                int postErrors = 0;
+                post.ErrorLoading += (s, e) => postErrors++;
+                post.LoadFeed(7);
+                post.LoadFeed(7);
+
                 Assert.Empty(context.Escaped);
                 Assert.Equal(1, homeErrors);
                 Assert.Equal(1, channelErrors);
+                Assert.Equal(1, postErrors);
             }
             finally
             {
